@@ -1,0 +1,20 @@
+using System;
+
+namespace Metal.Network.Server
+{
+    /// <summary>
+    /// サーバからプレイヤー登録をしたときに受け取るもの
+    /// </summary>
+    [Serializable]
+    public class FetchUserNameResult
+    {
+        /// <summary>
+        /// exeの処理が正常に終了したかどうかを受け取る変数
+        /// </summary>
+        public long result;
+        /// <summary>
+        /// エラーが発生した場合、エラーの内容を示す値(返り値が正常(0)の場合は、1は返ってこない)
+        /// </summary>
+        public long cause;
+    }
+}
