@@ -10,6 +10,9 @@ namespace Metal
 		public static readonly float SCREENPARCENT_NORMAL = 0.6f;
 		public static readonly float SCREENPARCENT_WIDE = 0.1f;
 
+		public static readonly float FLOAT_ZERO = 0f;
+		public static readonly float FLOAT_ONE = 1f;
+
 		public static readonly int WEAPON_POWER_LEVEL_MAX = 200;
 		public static readonly int WEAPON_SIZE_LEVEL_MAX = 50;
 		public static readonly int WEAPON_RAPID_LEVEL_MAX = 20;

@@ -55,10 +55,10 @@ namespace Metal.Ad
 			Advertiser.InterstitialAdRegister(Advertiser.INTERSTITIAL_AD);
 
 			// Uses real time, so a timeScale of 0 cannot stall the two-second limit.
-			float endTime = Time.realtimeSinceStartup + timeOut;
+			float endTime = UnityEngine.Time.realtimeSinceStartup + timeOut;
 			while (!AMoAdUnityPlugin.IsLoadedInterstitialAd(Advertiser.INTERSTITIAL_AD))
 			{
-				if (Time.realtimeSinceStartup >= endTime)
+				if (UnityEngine.Time.realtimeSinceStartup >= endTime)
 				{
 					isTimeOut = true;
 

@@ -90,7 +90,7 @@ namespace Metal.Ad
 				IsViewAd = true;
 
 				// Pauses the game during the video. OnVideoFinished restores timeScale and sound.
-				Time.timeScale = 0f;
+				UnityEngine.Time.timeScale = 0f;
 			}
 			else { return; }
 		}
@@ -98,7 +98,7 @@ namespace Metal.Ad
 		//ムービー広告終了時
 		private void OnVideoFinished(TJPlacement placement)
 		{
-			Time.timeScale = 1f;
+			UnityEngine.Time.timeScale = 1f;
 
 			AudioManager.Instance.Mute = false;
 

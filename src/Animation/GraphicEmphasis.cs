@@ -24,7 +24,7 @@ namespace Metal.Animation
 			while (scale > scaleMin)
 			{
 				//変化時間
-				time += Time.deltaTime / period;
+				time += UnityEngine.Time.deltaTime / period;
 
 				//求める値＝Lerp（開始値、終了値、時間（0〜1））
 				scale = Mathf.Lerp(scaleMax, scaleMin, time);
@@ -60,7 +60,7 @@ namespace Metal.Animation
 			while (scale > scaleMin)
 			{
 				//変化時間
-				time += Time.deltaTime / period;
+				time += UnityEngine.Time.deltaTime / period;
 
 				//求める値＝Lerp（開始値、終了値、時間（0〜1））
 				scale = Mathf.Lerp(scaleMax, scaleMin, time);
@@ -96,7 +96,7 @@ namespace Metal.Animation
 			while (scale > scaleMin)
 			{
 				//変化時間
-				time += Time.deltaTime / period;
+				time += UnityEngine.Time.deltaTime / period;
 
 				//求める値＝Lerp（開始値、終了値、時間（0〜1））
 				scale = Mathf.Lerp(scaleMax, scaleMin, time);

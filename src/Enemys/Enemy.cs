@@ -46,6 +46,14 @@ namespace Metal.Enemys
 		private Timer shakeTimer;
 		public static readonly float SHAKE_PERIOD = 0.1f;
 
+		/// <summary>
+		/// Enemy.csvの列.
+		/// </summary>
+		public enum TableItem
+		{
+			IsBoss = 16,
+		}
+
 		protected Vector3 homePosition = Vector3.zero;
 		private float flyTime;
 

@@ -67,7 +67,7 @@ namespace Metal.Gui
 
         void Awake()
         {
-            base.Instance = this;
+            Instance = this;
 
             // The size is taken once in Awake, so later resolution changes are not reflected.
             rect = new Rect(0, 0, Screen.width, Screen.height);

@@ -49,7 +49,7 @@ namespace Metal.Gui
 
         void Awake()
         {
-            base.Instance = this;
+            Instance = this;
             // Point filtering keeps the font's pixel glyphs sharp.
             battleMessage.font.material.mainTexture.filterMode = FilterMode.Point;
         }
@@ -72,7 +72,7 @@ namespace Metal.Gui
 
             // After 2 seconds with no pending actions, the text and queues are cleared.
             if (ActionQueue.Count <= 0)
-                deleteMessageTime -= Time.deltaTime;
+                deleteMessageTime -= UnityEngine.Time.deltaTime;
             else
                 deleteMessageTime = DELETE_TIME;
 

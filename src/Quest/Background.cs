@@ -1,4 +1,3 @@
-using Metal.Gui.Home.Selection;
 using Metal.Time;
 using UnityEngine;
 

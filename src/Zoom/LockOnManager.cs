@@ -123,7 +123,7 @@ namespace Metal.Zoom
             // across several enemies.
             if (!canChangeTarget)
             {
-                changeWaitTime += Time.deltaTime;
+                changeWaitTime += UnityEngine.Time.deltaTime;
                 if (changeWaitTime >= 1.0f)
                 {
                     canChangeTarget = true;

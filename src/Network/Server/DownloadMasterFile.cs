@@ -131,10 +131,10 @@ namespace Metal.Network.Server
 			var result = new WWW(masterUrl, form.data, headers);
 
 			IsTimeOut = false;
-			var endTime = Time.realtimeSinceStartup + timeOut;
+			var endTime = UnityEngine.Time.realtimeSinceStartup + timeOut;
 			while(!result.isDone)
 			{
-				if(Time.realtimeSinceStartup >= endTime)
+				if(UnityEngine.Time.realtimeSinceStartup >= endTime)
 				{
 					IsTimeOut = true;
 					break;

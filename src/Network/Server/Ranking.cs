@@ -215,11 +215,11 @@ namespace Metal.Network.Server
 			var result = new WWW(rankingUrl, form.data, headers);
 			IsTimeOut = false;
 			NoRankingData = false;
-			var endTime = Time.realtimeSinceStartup + timeOut;
+			var endTime = UnityEngine.Time.realtimeSinceStartup + timeOut;
 			
 			while(!result.isDone)
 			{
-				if(Time.realtimeSinceStartup >= endTime)
+				if(UnityEngine.Time.realtimeSinceStartup >= endTime)
 				{
 					IsTimeOut = true;
 					break;
