@@ -208,7 +208,7 @@ namespace UnityEngine
 			objects.Add(gameObject);
 		}
 
-		internal static IEnumerable<GameObject> AllObjects()
+		public static IEnumerable<GameObject> AllObjects()
 		{
 			return objects.Where(o => !o.isDestroyed && !o.isPrefab).ToList();
 		}
