@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -27,12 +30,65 @@ namespace Metal.Tests
 			Engine.Reset();
 		}
 
+		/// <summary>
+		/// The server stand-in on a free 127.0.0.1 port, where the game's URLs point.
+		/// </summary>
+		public static GameServer.Server StartServer()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var server = new GameServer.Server(port, GameServer.Server.FindData(AppDomain.CurrentDomain.BaseDirectory));
+			server.Start();
+			Environment.SetEnvironmentVariable("METAL_SERVER_URL", "http://127.0.0.1:" + port);
+			return server;
+		}
+
+		/// <summary>
+		/// Points the game at a port where nothing listens.
+		/// </summary>
+		public static void NoServer()
+		{
+			Environment.SetEnvironmentVariable("METAL_SERVER_URL", "http://127.0.0.1:9");
+		}
+
+		/// <summary>
+		/// Runs a coroutine of the game on its owner until it ends.
+		/// </summary>
+		public static void Run(MonoBehaviour owner, IEnumerator routine)
+		{
+			bool finished = false;
+			owner.StartCoroutine(Wrap(routine, () => finished = true));
+			Wait(() => finished);
+		}
+
+		private static IEnumerator Wrap(IEnumerator routine, Action done)
+		{
+			yield return routine;
+			done();
+		}
+
 		public static void Frames(int count)
 		{
 			for (int i = 0; i < count; i++)
 			{
 				Engine.Frame();
 			}
+		}
+
+		/// <summary>
+		/// Runs frames, a millisecond apart, until the condition holds (a server's answer).
+		/// </summary>
+		public static void Wait(Func<bool> condition)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!condition() && clock.Elapsed.TotalSeconds < 20)
+			{
+				Engine.Frame();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.True(condition(), "condition not reached in 20 s");
 		}
 
 		/// <summary>
@@ -43,10 +99,6 @@ namespace Metal.Tests
 			for (int i = 0; i < max && !condition(); i++)
 			{
 				Engine.Frame();
-				if (i % 10 == 0)
-				{
-					System.Threading.Thread.Sleep(1);
-				}
 			}
 			Assert.True(condition(), "condition not reached in " + max + " frames");
 		}

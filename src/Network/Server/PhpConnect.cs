@@ -17,40 +17,52 @@ namespace Metal.Network.Server
 	public class PhpConnect : MonoBehaviour
 	{
 		/// <summary>
+		/// サーバのURLの共通部分. 環境変数 METAL_SERVER_URL があればそれを使う.
+		/// </summary>
+		private static string BaseUrl
+		{
+			get
+			{
+				var url = Environment.GetEnvironmentVariable("METAL_SERVER_URL");
+				return string.IsNullOrEmpty(url) ? "https://game-server.example" : url.TrimEnd('/');
+			}
+		}
+
+		/// <summary>
 		/// プレイヤー新規登録.
 		/// </summary>
-		protected readonly string startUrl = "https://game-server.example/start.php";
+		protected readonly string startUrl = BaseUrl + "/start.php";
 		
 		/// <summary>
 		/// データアップロード.
 		/// </summary>
-		protected readonly string updateUrl = "https://game-server.example/update.php";
+		protected readonly string updateUrl = BaseUrl + "/update.php";
 
 		/// <summary>
 		/// マスターファイルチェック.
 		/// </summary>
-		protected readonly string checkUrl = "https://game-server.example/check.php";
+		protected readonly string checkUrl = BaseUrl + "/check.php";
 
 		/// <summary>
 		/// マスターファイルダウンロード.
 		/// </summary>
-		protected readonly string masterUrl = "https://game-server.example/master.php";
+		protected readonly string masterUrl = BaseUrl + "/master.php";
 
 		/// <summary>
 		/// ランキングデータ.
 		/// </summary>
-		protected readonly string rankingUrl = "https://game-server.example/ranking.php";
+		protected readonly string rankingUrl = BaseUrl + "/ranking.php";
 
 		/// <summary>
 		/// アイテム購入開始.
 		/// </summary>
-		protected readonly string startPurchaseUrl = "https://game-server.example/startPurchase.php";
+		protected readonly string startPurchaseUrl = BaseUrl + "/startPurchase.php";
 
 		/// <summary>
 		/// アイテム購入失敗時の処理.
 		/// 入金処理.
 		/// </summary>
-		protected readonly string finishPurchaseUrl = "https://game-server.example/finishPurchase.php";
+		protected readonly string finishPurchaseUrl = BaseUrl + "/finishPurchase.php";
 
 		/// <summary>
 		/// 機種固有のID.
