@@ -21,7 +21,7 @@ namespace Metal.Host
 		{
 			var gameObject = GameObject.Find(name);
 			var button = gameObject == null ? null : gameObject.GetComponent<Button>();
-			if (button == null || EventSystem.current == null || !button.interactable)
+			if (button == null || !Visible(gameObject) || EventSystem.current == null || !button.interactable)
 			{
 				return false;
 			}
@@ -47,7 +47,7 @@ namespace Metal.Host
 		public static string Screen()
 		{
 			var builder = new StringBuilder();
-			var objects = Engine.AllObjects().Where(o => o.activeInHierarchy).ToList();
+			var objects = Engine.AllObjects().Where(Visible).ToList();
 			foreach (var dialog in objects.Select(o => o.GetComponent<Dialog>()).Where(d => d != null))
 			{
 				builder.AppendLine("dialog " + dialog.name);
@@ -61,6 +61,26 @@ namespace Metal.Host
 				builder.AppendLine("button " + button.name + (button.interactable ? string.Empty : " (disabled)"));
 			}
 			return builder.ToString();
+		}
+
+		/// <summary>
+		/// Active, and no canvas it lies on is switched off.
+		/// </summary>
+		private static bool Visible(GameObject gameObject)
+		{
+			if (!gameObject.activeInHierarchy)
+			{
+				return false;
+			}
+			for (var t = gameObject.transform; t != null; t = t.parent)
+			{
+				var canvas = t.GetComponent<Canvas>();
+				if (canvas != null && !canvas.enabled)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>

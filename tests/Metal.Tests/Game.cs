@@ -69,6 +69,37 @@ namespace Metal.Tests
 			done();
 		}
 
+		/// <summary>
+		/// Starts the game as the host does: its scenes, then Title.
+		/// </summary>
+		public static void Start()
+		{
+			Metal.Host.Program.RegisterScenes();
+			Engine.Start("Title");
+			Frames(2);
+		}
+
+		/// <summary>
+		/// From Title, the Start button, until the scene has faded in.
+		/// </summary>
+		public static void ToScene(string scene)
+		{
+			Assert.True(Metal.Host.Commands.Click("Start"));
+			Wait(() => Engine.ActiveScene == scene && !Metal.Scene.TransitionManager.Instance.IsFade);
+		}
+
+		/// <summary>
+		/// A new install that has played once, started on the Home screen.
+		/// </summary>
+		public static void Home()
+		{
+			NewInstall();
+			Metal.Security.SecurePrefs.SetInt("FirstQuest", 1);
+			Start();
+			ToScene("Home");
+			Frames(2);
+		}
+
 		public static void Frames(int count)
 		{
 			for (int i = 0; i < count; i++)
