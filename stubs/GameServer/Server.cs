@@ -197,6 +197,19 @@ namespace GameServer
 			return null;
 		}
 
+		/// <summary>
+		/// Another player's arrival floor and name, as if sent from another device.
+		/// </summary>
+		public void Record(string uuid, long floor, string name)
+		{
+			lock (this)
+			{
+				long pid = players[uuid] = players.Count + 1;
+				floors[pid] = floor;
+				names[pid] = name;
+			}
+		}
+
 		private static string Error(long cause)
 		{
 			return JsonUtility.ToJson(new FetchUserNameResult { result = (long)Result.NG, cause = cause });

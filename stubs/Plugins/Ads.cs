@@ -1,6 +1,9 @@
 // Stand-ins for the Tapjoy and AMoAd ad services: a Tapjoy placement has content once requested
-// and its video completes when shown; AMoAd keeps each banner's and interstitial's state.
+// and its video completes on the frame after it is shown; AMoAd keeps each banner's and
+// interstitial's state.
+using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace TapjoyUnity
 {
@@ -49,7 +52,17 @@ namespace TapjoyUnity
 		public void ShowContent()
 		{
 			requested = false;
+			new GameObject("TapjoyVideo").AddComponent<Video>().StartCoroutine(Play());
+		}
+
+		private IEnumerator Play()
+		{
+			yield return null;
 			OnVideoComplete(this);
+		}
+
+		private class Video : MonoBehaviour
+		{
 		}
 	}
 
