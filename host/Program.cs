@@ -17,6 +17,11 @@ namespace Metal.Host
 		{
 			Engine.RegisterScene("Title", Title.Build);
 			Engine.RegisterScene("Home", Home.Build);
+			Engine.RegisterScene("Master", Battle.Master);
+			Engine.RegisterScene("Quest", Battle.Quest);
+			Engine.RegisterScene("Gui", Battle.Gui);
+			Engine.RegisterScene("Ending", Battle.Ending);
+			Engine.RegisterScene("EndingGui", Battle.Gui);
 		}
 
 		public static void Main(string[] args)

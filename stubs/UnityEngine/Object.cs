@@ -82,9 +82,13 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var gameObject = target as GameObject ?? (target as Component)?.gameObject;
-			if (gameObject != null)
+			if (gameObject != null && gameObject.transform.parent != null)
 			{
-				gameObject.transform.root.gameObject.scene = Engine.DontDestroyScene;
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+			}
+			else if (gameObject != null)
+			{
+				gameObject.scene = Engine.DontDestroyScene;
 			}
 		}
 
