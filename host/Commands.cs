@@ -15,11 +15,19 @@ namespace Metal.Host
 	public static class Commands
 	{
 		/// <summary>
-		/// Taps the button on the active GameObject named name; false when nothing took the tap.
+		/// Taps the button on the active GameObject named name ("NAME N": the Nth of that name);
+		/// false when nothing took the tap.
 		/// </summary>
 		public static bool Click(string name)
 		{
 			var gameObject = GameObject.Find(name);
+			int index;
+			var words = name.Split(' ');
+			if (gameObject == null && words.Length > 1 && int.TryParse(words.Last(), out index))
+			{
+				var named = string.Join(" ", words.Take(words.Length - 1));
+				gameObject = Engine.AllObjects().Where(o => o.name == named && Visible(o)).Skip(index - 1).FirstOrDefault();
+			}
 			var button = gameObject == null ? null : gameObject.GetComponent<Button>();
 			if (button == null || !Visible(gameObject) || EventSystem.current == null || !button.interactable)
 			{
@@ -59,6 +67,13 @@ namespace Metal.Host
 			foreach (var button in objects.Select(o => o.GetComponent<Button>()).Where(b => b != null && b.enabled))
 			{
 				builder.AppendLine("button " + button.name + (button.interactable ? string.Empty : " (disabled)"));
+			}
+			if (LogManager.Instance != null)
+			{
+				foreach (var line in LogManager.GetLog().Split('\n').Where(l => l.Length > 0))
+				{
+					builder.AppendLine("log " + line);
+				}
 			}
 			return builder.ToString();
 		}

@@ -158,17 +158,21 @@ namespace Metal.Host.Scenes
 				Editor.Text("AttackCount", prefab.transform).gameObject.AddComponent<RectTransform>();
 			});
 			var healing = Particles("Healing");
-			var enemies = new Enemy[Slots + 1];
-			for (int i = 0; i <= Slots; i++)
+			var enemies = new Enemy[typeof(T) == typeof(EndingQuestManager) ? 1 : Slots + 1];
+			for (int i = 0; i < enemies.Length; i++)
 			{
-				var slot = i < Slots ? Editor.Add<Enemy>("Enemy" + i) : Editor.Add<TreasureBox>("TreasureBox");
+				var slot = i < Slots || enemies.Length == 1 ? Editor.Add<Enemy>("Enemy" + i) : Editor.Add<TreasureBox>("TreasureBox");
 				var gloss = Editor.Add<EnemyGloss>("Gloss", slot);
 				gloss.Set("mesh", gloss.gameObject.AddComponent<MeshRenderer>());
 				slot.Set("gloss", gloss).Set("weapon", weapon).Set("counterPrefab", counter).Set("informationPrefab", information).Set("healingEffectPrefab", healing);
 				slot.gameObject.AddComponent<PixelManager>().Set("meshModifier", slot.gameObject.AddComponent<PixelMeshModifier>()).Set("gloss", gloss);
 				enemies[i] = slot;
 			}
-			enemies[Slots].Set("openTexture", Blank("TreasureBoxOpen", 24)).Set("openEffectPrefab", Particles("TreasureOpen").GetComponent<ParticleSystem>());
+			var box = enemies.Last() as TreasureBox;
+			if (box != null)
+			{
+				box.Set("openTexture", Blank("TreasureBoxOpen", 24)).Set("openEffectPrefab", Particles("TreasureOpen").GetComponent<ParticleSystem>());
+			}
 			manager.Set("background", background).Set("cameraShaker", shaker).Set("explosionPrefab", Particles("Explosion"))
 				.Set("slashEffectPool", Pool(manager.gameObject, Effect("Slash"))).Set("slashStrongEffectPool", Pool(manager.gameObject, Effect("SlashStrong")))
 				.Set("weapon", weapon).Set("enemyCreator", new EnemyCreator().Set("closeTexture", Blank("TreasureBoxClose", 24)))

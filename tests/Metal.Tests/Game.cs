@@ -114,12 +114,14 @@ namespace Metal.Tests
 		public static void Wait(Func<bool> condition)
 		{
 			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!condition() && clock.Elapsed.TotalSeconds < 20)
+			bool done = condition();
+			while (!done && clock.Elapsed.TotalSeconds < 20)
 			{
 				Engine.Frame();
 				System.Threading.Thread.Sleep(1);
+				done = condition();
 			}
-			Assert.True(condition(), "condition not reached in 20 s");
+			Assert.True(done, "condition not reached in 20 s");
 		}
 
 		/// <summary>
@@ -127,11 +129,13 @@ namespace Metal.Tests
 		/// </summary>
 		public static void Until(Func<bool> condition, int max = 3000)
 		{
-			for (int i = 0; i < max && !condition(); i++)
+			bool done = condition();
+			for (int i = 0; i < max && !done; i++)
 			{
 				Engine.Frame();
+				done = condition();
 			}
-			Assert.True(condition(), "condition not reached in " + max + " frames");
+			Assert.True(done, "condition not reached in " + max + " frames");
 		}
 	}
 }

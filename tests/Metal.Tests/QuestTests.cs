@@ -4,6 +4,7 @@ using Metal.Enemys;
 using Metal.Gui;
 using Metal.Gui.Home.Shop.Items;
 using Metal.Host;
+using Metal.Host.Scenes;
 using Metal.Player;
 using Metal.Quest;
 using Metal.Security;
@@ -39,7 +40,7 @@ namespace Metal.Tests
 		/// <summary>
 		/// From Home (saved values set first) through the Quest button into the battle.
 		/// </summary>
-		private static void Quest(Action saved = null)
+		private static void Quest(Action saved = null, Action loaded = null)
 		{
 			Game.Home();
 			if (saved != null)
@@ -47,8 +48,44 @@ namespace Metal.Tests
 				saved();
 			}
 			Assert.True(Commands.Click("Quest"));
-			Game.Wait(() => Engine.ActiveScene == "Master" && !Metal.Scene.TransitionManager.Instance.IsFade && Manager != null);
+			Game.Wait(() => Manager != null);
+			if (loaded != null)
+			{
+				loaded();
+			}
+			Game.Wait(() => !Metal.Scene.TransitionManager.Instance.IsFade);
 			Game.Frames(30);
+		}
+
+		private static void Tap(string button)
+		{
+			Assert.True(Commands.Click(button), button + " took no tap");
+			Game.Frames(2);
+		}
+
+		private static Enemy[] Standing
+		{
+			get { return Manager.Enemys.Where(e => e.isActiveAndEnabled && !(e is TreasureBox)).ToArray(); }
+		}
+
+		/// <summary>
+		/// Taps each enemy's information panel in turn and paints it down: the whole wave.
+		/// </summary>
+		private static void ClearWave()
+		{
+			int level = Manager.quest.Level;
+			Game.Until(() => Standing.Length > 0 && !Standing.Any(e => e.IsAdvent));
+			while (Standing.Length > 0)
+			{
+				var enemy = Standing[0];
+				if (LockOnManager.Instance.IsZoom)
+				{
+					var panels = Engine.AllObjects().Where(o => o.name == "EnemyButton" && o.activeInHierarchy).ToList();
+					Tap("EnemyButton " + (panels.FindIndex(p => p.transform.parent.GetComponent<EnemyInformation>().NameText.text == enemy.Name) + 1));
+				}
+				PaintUntilDown(enemy);
+			}
+			Release();
 		}
 
 		/// <summary>
@@ -105,6 +142,178 @@ namespace Metal.Tests
 			Assert.Contains("text ResultQuest: 2", Screen);
 			Commands.Run("tap 375 600", Game.Frames);
 			Game.Wait(() => Engine.ActiveScene == "Home");
+		}
+	
+		[Fact]
+		public void TheFirstQuestShowsTheControlsGuidePausedAndEndsAt32Seconds()
+		{
+			Game.NewInstall();
+			Game.Start();
+			Game.ToScene("Master");
+			Game.Frames(3);
+			Assert.Contains("text OperatingPage1:", Screen);
+			Assert.DoesNotContain("button OperatingPrev", Screen);
+			float paused = TimeManager.Instance.Timer.Second;
+			Game.Frames(60);
+			Assert.Equal(paused, TimeManager.Instance.Timer.Second);
+			Tap("OperatingNext");
+			Tap("OperatingPrev");
+			Assert.Contains("text OperatingPage1:", Screen);
+			Tap("OperatingNext");
+			Tap("OperatingNext");
+			Assert.Contains("text OperatingPage3:", Screen);
+			Assert.DoesNotContain("button OperatingNext", Screen);
+			Tap("OperatingStart");
+			Assert.DoesNotContain("Operating", Screen);
+			float last = 0f;
+			for (int i = 0; i < 2400 && QuestManager.running; i++)
+			{
+				last = TimeManager.Instance.Timer.Second;
+				Engine.Frame();
+			}
+			Assert.InRange(last, 31.9f, 32.1f);
+			Game.Wait(() => Engine.ActiveScene == "Home");
+		}
+
+		[Fact]
+		public void TheHudShowsTimeLevelGoldBannerMessagesAndTheLog()
+		{
+			Quest(null, () => Game.Frames(2));
+			Assert.Contains("text BattleMessage: スライム があらわれた", Screen);
+			Assert.Contains("text PlayerLevel: 1", Screen);
+			Assert.Contains("text PickUpMoney: 0", Screen);
+			Assert.Contains("text QuestLevel: 1", Screen);
+			Assert.Matches("text Time: 3[0-9]\\.[0-9]{2}", Screen);
+			Debug.LogWarning("ゆうしゃは　ねむっている");
+			Assert.Contains("log <color=yellow>[!]</color> ゆうしゃは　ねむっている", Screen);
+			Manager.quest.Next();
+			Game.Frames(1);
+			Assert.Contains("text QuestLevelBanner: Quest 2", Screen);
+		}
+
+		[Fact]
+		public void FairiesFollowTheWeaponAndFireHomingBullets()
+		{
+			Quest(() => SecurePrefs.SetInt(OptionFollow.KEY_OPTION_FOLLOW, 2));
+			Assert.Equal(2, Engine.AllObjects().Count(o => o.GetComponent<Option>() != null));
+			var enemy = Manager.Enemys[0];
+			for (int i = 0; i < 120; i++)
+			{
+				Point(enemy, (float)Math.Sin(i * 0.7) * 8f, 0f);
+				Engine.Frame();
+			}
+			Assert.True(Engine.AllObjects().Count(o => o.GetComponent<HomingBullet>() != null) > 0);
+		}
+
+		[Fact]
+		public void EnemiesCountDownAttackToStunAndHealTheWeakest()
+		{
+			Quest(() => SecurePrefs.SetInt("AchieveLevel", 2));
+			var golem = Standing.First(e => e.Name.StartsWith("ゴーレム"));
+			Assert.Contains("text AttackCount:", Screen);
+			for (int i = 0; i < 300 && golem.PixelManager.MetalCount == 0; i++)
+			{
+				Point(golem);
+				Engine.Frame();
+			}
+			Release();
+			Assert.True(golem.PixelManager.MetalCount > 0);
+			Game.Until(() => GameObject.Find("Stun") != null, 600);
+			Game.Frames(1);
+			Assert.NotEqual(Quaternion.identity, Camera.main.transform.rotation);
+			Game.Until(() => GameObject.Find("Healing") != null, 600);
+			int last = golem.PixelManager.MetalCount;
+			Game.Until(() =>
+			{
+				bool healed = golem.PixelManager.MetalCount < last;
+				last = golem.PixelManager.MetalCount;
+				return healed;
+			}, 120);
+		}
+
+		[Fact]
+		public void SwipingToTheEdgeOrTappingAPanelSwitchesTheTarget()
+		{
+			Quest(() => SecurePrefs.SetInt("AchieveLevel", 2));
+			var enemies = Standing;
+			Point(enemies[0]);
+			Game.Until(() => LockOnManager.Instance.IsZoom);
+			Assert.Same(enemies[0], LockOnManager.Instance.detection.TargetEnemy);
+			for (int x = 500; x < 740; x += 20)
+			{
+				Input.SetPointer(true, x, Input.mousePosition.y);
+				Engine.Frame();
+			}
+			Assert.Same(enemies[1], LockOnManager.Instance.detection.TargetEnemy);
+			Release();
+			Game.Frames(60);
+			Tap("EnemyButton 3");
+			Assert.Same(enemies[2], LockOnManager.Instance.detection.TargetEnemy);
+		}
+
+		[Fact]
+		public void ATreasureBoxOpensOnTheFirstHitAndPaysTheGoldOfTheEnemiesPresent()
+		{
+			Quest(null, () => Manager.quest.Partys[0].treasureBoxPercent = 100);
+			var box = Manager.Enemys[Battle.Slots];
+			Assert.True(box.isActiveAndEnabled);
+			int gold = Standing.Sum(e => e.Money);
+			Point(box);
+			Game.Until(() => TreasureBox.IsOpen(box));
+			Assert.InRange(Metal.Player.Player.Instance.PickUpMoney, (int)(gold * 1.05f), (int)(gold * 1.25f));
+			Game.Until(() => !box.gameObject.activeSelf, 200);
+		}
+
+		[Fact]
+		public void EveryTenthLevelABossEntersAndItsDefeatIsRecorded()
+		{
+			Quest(() =>
+			{
+				SecurePrefs.SetInt("AchieveLevel", 8);
+				SecurePrefs.SetInt(Power.KEY_POWER_LEVEL, 120);
+			});
+			ClearWave();
+			Game.Until(() => Manager.quest.Level == 9);
+			float paused = TimeManager.Instance.Timer.Second;
+			Game.Frames(120);
+			Assert.Equal(paused, TimeManager.Instance.Timer.Second);
+			Game.Until(() => Manager.Enemys[0].isActiveAndEnabled && Manager.Enemys[0].IsBoss, 400);
+			Assert.Equal(9, SecurePrefs.GetInt("ContactLevel"));
+			Game.Until(() => Screen.Contains("わたしが　おうのなかの　ゆうしゃだ。"), 300);
+			ClearWave();
+			Assert.Equal(9, SecurePrefs.GetInt("CrushLevel"));
+		}
+
+		[Fact]
+		public void AfterTheLastBossHomeLeadsToTheEndingWhereTheHeroFallsWithTheCredits()
+		{
+			Game.Home();
+			SecurePrefs.SetInt("CrushLevel", 349);
+			foreach (var seen in typeof(Metal.Event.Tutorial.Base).Assembly.GetTypes().Where(t => t.Name.StartsWith("CrushBoss")))
+			{
+				SecurePrefs.SetInt(seen.ToString(), 0);
+			}
+			SecurePrefs.SetInt("AchieveLevel", 345);
+			SecurePrefs.SetInt(Power.KEY_POWER_LEVEL, 150);
+			Tap("Quest");
+			Game.Wait(() => Engine.ActiveScene == "Ending" && Manager != null && !Metal.Scene.TransitionManager.Instance.IsFade);
+			var hero = Manager.Enemys[0];
+			Game.Until(() => hero.PixelManager.texture != null && hero.isActiveAndEnabled && !hero.IsAdvent, 400);
+			Assert.Equal("ゆうしゃ", hero.Name);
+			bool credits = false;
+			for (int i = 0; i < 3000 && !SecurePrefs.HasKey("CrushHero"); i++)
+			{
+				Point(hero, (float)Math.Sin(i * 0.7) * 10f, (float)Math.Cos(i * 0.5) * 10f);
+				Engine.Frame();
+				credits |= Screen.Contains("スタッフロール");
+			}
+			Release();
+			Assert.True(credits);
+			Assert.True(SecurePrefs.HasKey("CrushHero"));
+			Game.Until(() => Screen.Contains("text ResultGold:"), 1500);
+			Game.Frames(200);
+			Commands.Run("tap 375 600", Game.Frames);
+			Game.Wait(() => Engine.ActiveScene == "Home" && Screen.Contains("みごとにまおうと"));
 		}
 	}
 }
