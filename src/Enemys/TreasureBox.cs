@@ -86,8 +86,9 @@ namespace Metal.Enemys
         return;
       }
 
-      // Adds the Money of every enemy slot the quest currently reports as present. The value adds
-      // onto the previous saveMoney and is not cleared here.
+      // Adds the Money of every enemy slot the quest currently reports as present, starting from
+      // zero on each appearance.
+      this.saveMoney = 0;
       for (int index = 0; index < SingletonBehaviour<QuestManager>.Instance.Enemys.Length; ++index) {
         if (SingletonBehaviour<QuestManager>.Instance.HasEnemy(index)) {
           this.saveMoney += SingletonBehaviour<QuestManager>.Instance.Enemys[index].Money;

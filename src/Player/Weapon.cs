@@ -98,9 +98,8 @@ namespace Metal.Player
             {
                 if (scale == Vector3.zero)
                 {
-                    // Both axes read GetScaleY, so the X scale column is not used here.
                     scale =  new Vector3(
-                        WeaponParameter.GetScaleY(SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL)),
+                        WeaponParameter.GetScaleX(SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL)),
                         WeaponParameter.GetScaleY(SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL)),
                         1.0f);
                 }

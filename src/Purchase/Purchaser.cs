@@ -558,7 +558,7 @@ namespace Metal.Purchase
             this.isPurchasing = false;
             if (reason == PurchaseFailureReason.UserCancelled)
             {
-                StartCoroutine(finishPurchase.Post(finishPurchase.PaymentId, 2, item.transactionID, item.receipt, PurchasePlatform, 5.0f));
+                StartCoroutine(finishPurchase.Post(startPurchase.PaymentId, 2, item.transactionID, item.receipt, PurchasePlatform, 5.0f));
             }
             else
             {

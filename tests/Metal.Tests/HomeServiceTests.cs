@@ -263,5 +263,24 @@ namespace Metal.Tests
 			Assert.Contains("setPackage(com.facebook.katana)", calls);
 			Assert.Contains("startActivity", calls);
 		}
+	
+		[Fact]
+		public void ACancelledPurchaseReportsThePaymentIdThatStartPurchaseReceived()
+		{
+			Game.Home();
+			UnityEngine.Purchasing.UnityPurchasing.failureReason = UnityEngine.Purchasing.PurchaseFailureReason.UserCancelled;
+			try
+			{
+				Tap("Shop");
+				Tap("SizePay");
+				Game.Wait(() => server.Payments.Count == 1 && server.Payments[1] != -1);
+			}
+			finally
+			{
+				UnityEngine.Purchasing.UnityPurchasing.failureReason = UnityEngine.Purchasing.PurchaseFailureReason.PaymentDeclined;
+			}
+			Assert.Equal(2, server.Payments[1]);
+			Assert.DoesNotContain("dialog", Screen);
+		}
 	}
 }

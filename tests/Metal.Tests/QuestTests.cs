@@ -315,5 +315,47 @@ namespace Metal.Tests
 			Commands.Run("tap 375 600", Game.Frames);
 			Game.Wait(() => Engine.ActiveScene == "Home" && Screen.Contains("みごとにまおうと"));
 		}
+	
+		[Fact]
+		public void TheBrushTakesItsWidthFromScaleXAndItsHeightFromScaleY()
+		{
+			Quest(() => SecurePrefs.SetInt(Size.KEY_SIZE_LEVEL, 10));
+			var scale = GameObject.Find("BrushReticle").transform.localScale;
+			Assert.Equal(WeaponParameter.GetScaleX(10), scale.x);
+			Assert.Equal(WeaponParameter.GetScaleY(10), scale.y);
+			Assert.NotEqual(scale.x, scale.y);
+		}
+
+		[Fact]
+		public void EachTreasureBoxPaysOnlyTheGoldOfItsOwnWave()
+		{
+			Quest(null, () =>
+			{
+				foreach (var party in Manager.quest.Partys)
+				{
+					party.treasureBoxPercent = 100;
+				}
+			});
+			var box = Manager.Enemys[Battle.Slots];
+			Assert.True(box.isActiveAndEnabled);
+			ClearWave();
+			Game.Until(() => Manager.quest.Level == 1 && box.isActiveAndEnabled && Standing.Length == 2 && !Standing.Any(e => e.IsAdvent));
+			int gold = Standing.Sum(e => e.Money);
+			int before = Metal.Player.Player.Instance.PickUpMoney;
+			for (int i = 0; i < 900 && !TreasureBox.IsOpen(box); i++)
+			{
+				if (LockOnManager.Instance.detection.TargetEnemy == box)
+				{
+					Point(box);
+				}
+				else
+				{
+					Input.SetPointer(true, 600 + (i % 8) * 20, 667);
+				}
+				Engine.Frame();
+			}
+			Assert.True(TreasureBox.IsOpen(box));
+			Assert.InRange(Metal.Player.Player.Instance.PickUpMoney - before, (int)(gold * 1.05f), (int)(gold * 1.25f));
+		}
 	}
 }
