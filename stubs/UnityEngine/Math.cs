@@ -256,12 +256,15 @@ namespace UnityEngine
 	{
 		private static System.Random random = new System.Random();
 
-		public static float value { get { return (float)random.NextDouble(); } }
+		/// <summary>
+		/// From 0 to 1, both included.
+		/// </summary>
+		public static float value { get { return random.Next(0x1000001) / (float)0x1000000; } }
 
 		/// <summary>
 		/// Both ends included for floats.
 		/// </summary>
-		public static float Range(float min, float max) { return min + (float)(random.NextDouble() * (max - min)); }
+		public static float Range(float min, float max) { return min + value * (max - min); }
 
 		/// <summary>
 		/// The maximum is excluded for integers.

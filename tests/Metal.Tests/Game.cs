@@ -70,6 +70,23 @@ namespace Metal.Tests
 		}
 
 		/// <summary>
+		/// What the host's screen command prints.
+		/// </summary>
+		public static string Screen
+		{
+			get { return Metal.Host.Commands.Screen().Replace("\r", string.Empty); }
+		}
+
+		/// <summary>
+		/// The host's click on a named button, which must take it, and two frames.
+		/// </summary>
+		public static void Tap(string button)
+		{
+			Assert.True(Metal.Host.Commands.Click(button), button + " took no tap");
+			Frames(2);
+		}
+
+		/// <summary>
 		/// Starts the game as the host does: its scenes, then Title.
 		/// </summary>
 		public static void Start()

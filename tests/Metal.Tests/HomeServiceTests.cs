@@ -21,17 +21,6 @@ namespace Metal.Tests
 			server.Stop();
 		}
 
-		private static string Screen
-		{
-			get { return Commands.Screen().Replace("\r", string.Empty); }
-		}
-
-		private static void Tap(string button)
-		{
-			Assert.True(Commands.Click(button), button + " took no tap");
-			Game.Frames(2);
-		}
-
 		/// <summary>
 		/// A finger's tap at a point of the 750x1334 screen, then the typing time of a line.
 		/// </summary>
@@ -45,18 +34,18 @@ namespace Metal.Tests
 		{
 			Game.Home();
 			SecurePrefs.SetInt("TotalPaymentOfMonth", 4950);
-			Tap("Shop");
-			Tap("PowerPay");
+			Game.Tap("Shop");
+			Game.Tap("PowerPay");
 			Commands.Type("BirthdayYear", "2015");
 			Commands.Type("BirthdayMonth", "1");
-			Tap("BirthdayOK");
-			Assert.Contains("15歳未満は購入できません", Screen);
+			Game.Tap("BirthdayOK");
+			Assert.Contains("15歳未満は購入できません", Game.Screen);
 			Assert.Empty(server.Payments);
-			Tap("DialogOK");
+			Game.Tap("DialogOK");
 
 			SecurePrefs.SetInt("TotalPaymentOfMonth", 0);
-			Tap("PowerPay");
-			Game.Wait(() => Screen.Contains("text DialogTitle: エラー"));
+			Game.Tap("PowerPay");
+			Game.Wait(() => Game.Screen.Contains("text DialogTitle: エラー"));
 			Assert.Single(server.Payments);
 			Assert.Equal(0, SecurePrefs.GetInt(Power.KEY_POWER_LEVEL));
 			Assert.Equal(0, SecurePrefs.GetInt("TotalPaymentOfMonth"));
@@ -70,32 +59,32 @@ namespace Metal.Tests
 				server.Record("other" + i, 100 - i, "ほか");
 			}
 			Game.Home();
-			Tap("Ranking");
-			Game.Wait(() => Screen.Contains("RankingNameSave"));
+			Game.Tap("Ranking");
+			Game.Wait(() => Game.Screen.Contains("RankingNameSave"));
 			Commands.Type("RankingName", "abc");
-			Tap("RankingNameSave");
-			Assert.Contains("ひらがな", Screen);
-			Tap("DialogOK");
+			Game.Tap("RankingNameSave");
+			Assert.Contains("ひらがな", Game.Screen);
+			Game.Tap("DialogOK");
 			Commands.Type("RankingName", "ばかもの");
-			Tap("RankingNameSave");
-			Game.Wait(() => Screen.Contains("しようできない"));
-			Tap("DialogOK");
+			Game.Tap("RankingNameSave");
+			Game.Wait(() => Game.Screen.Contains("しようできない"));
+			Game.Tap("DialogOK");
 			Commands.Type("RankingName", "まほう");
-			Tap("RankingNameSave");
-			Game.Wait(() => Screen.Contains("text RankingName: まほう") && Screen.Contains("button RankingBack\n"));
-			Assert.Contains("text RankingRank: 13", Screen);
-			Assert.DoesNotContain("RankingNameSave", Screen);
-			Tap("RankingTop");
-			Game.Wait(() => Screen.Contains("text RankingFloor: 100") && Screen.Contains("button RankingBack\n"));
-			Assert.Contains("button RankingPrev (disabled)", Screen);
-			Tap("RankingNext");
-			Game.Wait(() => Screen.Contains("text RankingFloor: 89") && Screen.Contains("button RankingBack\n"));
-			Assert.Contains("button RankingNext (disabled)", Screen);
-			Tap("RankingPrev");
-			Game.Wait(() => Screen.Contains("text RankingFloor: 100") && Screen.Contains("button RankingBack\n"));
-			Assert.DoesNotContain("text RankingFloor: 89", Screen);
-			Tap("RankingBack");
-			Assert.DoesNotContain("RankingTop", Screen);
+			Game.Tap("RankingNameSave");
+			Game.Wait(() => Game.Screen.Contains("text RankingName: まほう") && Game.Screen.Contains("button RankingBack\n"));
+			Assert.Contains("text RankingRank: 13", Game.Screen);
+			Assert.DoesNotContain("RankingNameSave", Game.Screen);
+			Game.Tap("RankingTop");
+			Game.Wait(() => Game.Screen.Contains("text RankingFloor: 100") && Game.Screen.Contains("button RankingBack\n"));
+			Assert.Contains("button RankingPrev (disabled)", Game.Screen);
+			Game.Tap("RankingNext");
+			Game.Wait(() => Game.Screen.Contains("text RankingFloor: 89") && Game.Screen.Contains("button RankingBack\n"));
+			Assert.Contains("button RankingNext (disabled)", Game.Screen);
+			Game.Tap("RankingPrev");
+			Game.Wait(() => Game.Screen.Contains("text RankingFloor: 100") && Game.Screen.Contains("button RankingBack\n"));
+			Assert.DoesNotContain("text RankingFloor: 89", Game.Screen);
+			Game.Tap("RankingBack");
+			Assert.DoesNotContain("RankingTop", Game.Screen);
 		}
 	
 		/// <summary>
@@ -132,7 +121,7 @@ namespace Metal.Tests
 			SecurePrefs.DeleteKey("FirstQuest");
 			BackHome();
 			Game.Frames(200);
-			Assert.Contains("おお　まほうつかい", Screen);
+			Assert.Contains("おお　まほうつかい", Game.Screen);
 			for (int i = 0; i < 6; i++)
 			{
 				Touch(375, 100, 90);
@@ -165,11 +154,11 @@ namespace Metal.Tests
 				Touch(375, 100, 90);
 			}
 
-			Assert.Contains("button MovieAd", Screen);
+			Assert.Contains("button MovieAd", Game.Screen);
 			Touch(625, 910, 200);
 			Assert.Null(GameObject.Find("AdTutorial"));
 			Assert.True(Metal.Player.Player.Instance.Money > 0);
-			Assert.DoesNotContain("button MovieAd", Screen);
+			Assert.DoesNotContain("button MovieAd", Game.Screen);
 		}
 
 		[Fact]
@@ -203,17 +192,17 @@ namespace Metal.Tests
 			SecurePrefs.SetInt("CrushHero", 1);
 			BackHome();
 			Game.Frames(200);
-			Assert.Contains("みごとにまおうを", Screen);
+			Assert.Contains("みごとにまおうを", Game.Screen);
 			Talk("CrushBoss1Floor1");
 			Talk("CrushBoss2Floor1");
 			Assert.NotNull(GameObject.Find("CrushBoss3Floor1"));
 			Talk("CrushHero");
 			BackHome();
 			Game.Frames(200);
-			Assert.DoesNotContain("王様", Screen);
-			Tap("TermsOpen");
-			Tap("TermsOK");
-			Assert.DoesNotContain("TermsOK", Screen);
+			Assert.DoesNotContain("王様", Game.Screen);
+			Game.Tap("TermsOpen");
+			Game.Tap("TermsOK");
+			Assert.DoesNotContain("TermsOK", Game.Screen);
 		}
 
 		[Fact]
@@ -222,13 +211,13 @@ namespace Metal.Tests
 			Game.Home();
 			Assert.Contains(Advertiser.HOME_LOWER_BIG, AMoAdUnityPlugin.Shown);
 			Assert.DoesNotContain(Advertiser.INTERSTITIAL_AD, AMoAdUnityPlugin.Shown);
-			Tap("Shop");
+			Game.Tap("Shop");
 			Assert.Contains(Advertiser.HOME_UPPER_SMALL, AMoAdUnityPlugin.Shown);
 			Assert.DoesNotContain(Advertiser.HOME_LOWER_BIG, AMoAdUnityPlugin.Shown);
-			Tap("ShopBack");
-			Tap("Option");
+			Game.Tap("ShopBack");
+			Game.Tap("Option");
 			Assert.DoesNotContain(Advertiser.HOME_LOWER_BIG, AMoAdUnityPlugin.Shown);
-			Tap("OptionClose");
+			Game.Tap("OptionClose");
 			Assert.Contains(Advertiser.HOME_LOWER_BIG, AMoAdUnityPlugin.Shown);
 			Assert.DoesNotContain(Advertiser.HOME_UPPER_SMALL, AMoAdUnityPlugin.Shown);
 			SecurePrefs.SetInt("ContactLevel", 9);
@@ -250,8 +239,8 @@ namespace Metal.Tests
 			System.Console.SetOut(output);
 			try
 			{
-				Tap("Twitter");
-				Tap("Facebook");
+				Game.Tap("Twitter");
+				Game.Tap("Facebook");
 			}
 			finally
 			{
@@ -271,8 +260,8 @@ namespace Metal.Tests
 			UnityEngine.Purchasing.UnityPurchasing.failureReason = UnityEngine.Purchasing.PurchaseFailureReason.UserCancelled;
 			try
 			{
-				Tap("Shop");
-				Tap("SizePay");
+				Game.Tap("Shop");
+				Game.Tap("SizePay");
 				Game.Wait(() => server.Payments.Count == 1 && server.Payments[1] != -1);
 			}
 			finally
@@ -280,7 +269,7 @@ namespace Metal.Tests
 				UnityEngine.Purchasing.UnityPurchasing.failureReason = UnityEngine.Purchasing.PurchaseFailureReason.PaymentDeclined;
 			}
 			Assert.Equal(2, server.Payments[1]);
-			Assert.DoesNotContain("dialog", Screen);
+			Assert.DoesNotContain("dialog", Game.Screen);
 		}
 	}
 }

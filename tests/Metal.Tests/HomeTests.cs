@@ -18,17 +18,6 @@ namespace Metal.Tests
 			server.Stop();
 		}
 
-		private static string Screen
-		{
-			get { return Commands.Screen(); }
-		}
-
-		private static void Tap(string button)
-		{
-			Assert.True(Commands.Click(button), button + " took no tap");
-			Game.Frames(2);
-		}
-
 		[Fact]
 		public void WithoutServerTheKingsDialogShowsAndItsButtonReenablesStart()
 		{
@@ -36,12 +25,12 @@ namespace Metal.Tests
 			Game.NoServer();
 			Game.NewInstall();
 			Game.Start();
-			Tap("Start");
-			Game.Wait(() => Screen.Contains("text DialogTitle: 通信エラー"));
-			Assert.Contains("button Start (disabled)", Screen);
-			Tap("DialogOK");
-			Assert.DoesNotContain("dialog", Screen);
-			Assert.Contains("button Start\n", Screen.Replace("\r", string.Empty));
+			Game.Tap("Start");
+			Game.Wait(() => Game.Screen.Contains("text DialogTitle: 通信エラー"));
+			Assert.Contains("button Start (disabled)", Game.Screen);
+			Game.Tap("DialogOK");
+			Assert.DoesNotContain("dialog", Game.Screen);
+			Assert.Contains("button Start\n", Game.Screen);
 			Assert.Equal("Title", Engine.ActiveScene);
 		}
 
@@ -56,11 +45,11 @@ namespace Metal.Tests
 			Metal.Player.Player.Instance.ArrivalFloor = 12;
 			Game.ToScene("Home");
 			Assert.True(new Metal.Network.Server.DownloadMasterFile().HasAllMasterFiles());
-			Game.Wait(() => Screen.Contains("text Rank: 1位") && Metal.Player.Player.Instance.PickUpMoney == 0);
+			Game.Wait(() => Game.Screen.Contains("text Rank: 1位") && Metal.Player.Player.Instance.PickUpMoney == 0);
 			Game.Frames(2);
 			Assert.Equal(600, Metal.Player.Player.Instance.Money);
-			Assert.Contains("text PlayerMoney: 600", Screen);
-			Assert.Contains("text Floor: 12", Screen);
+			Assert.Contains("text PlayerMoney: 600", Game.Screen);
+			Assert.Contains("text Floor: 12", Game.Screen);
 		}
 
 		[Fact]
@@ -68,35 +57,35 @@ namespace Metal.Tests
 		{
 			Game.Home();
 			Metal.Player.Player.Instance.Money = 1300;
-			Tap("Shop");
-			Assert.Contains("text PowerCost: 100G", Screen);
-			Assert.Contains("button FairyTab (disabled)", Screen);
-			Tap("PowerUp");
-			Tap("SizeUp");
-			Tap("RapidUp");
-			Tap("FairyLevelUp");
+			Game.Tap("Shop");
+			Assert.Contains("text PowerCost: 100G", Game.Screen);
+			Assert.Contains("button FairyTab (disabled)", Game.Screen);
+			Game.Tap("PowerUp");
+			Game.Tap("SizeUp");
+			Game.Tap("RapidUp");
+			Game.Tap("FairyLevelUp");
 			Assert.Equal(1300 - 100 - 110 - 120 - 100, Metal.Player.Player.Instance.Money);
 			Assert.Equal(1, SecurePrefs.GetInt(Power.KEY_POWER_LEVEL));
 			Assert.Equal(1, SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL));
 			Assert.Equal(1, SecurePrefs.GetInt(Rapid.KEY_RAPID_LEVEL));
 			Assert.Equal(1, SecurePrefs.GetInt(OptionLevel.KEY_OPTION_LEVEL));
-			Assert.Contains("text PowerCost: 108G", Screen);
+			Assert.Contains("text PowerCost: 108G", Game.Screen);
 			Assert.False(Commands.Click("FairyFollowUp"));
 			Input.PressKey(KeyCode.Escape);
 			Game.Frames(2);
-			Assert.DoesNotContain("ShopBack", Screen);
+			Assert.DoesNotContain("ShopBack", Game.Screen);
 			Assert.True(GameObject.Find("ShopIcon").GetComponent<Animator>().enabled);
 
 			SecurePrefs.SetInt("ContactLevel", 9);
 			Metal.Player.Player.Instance.Money = 1050;
-			Tap("Shop");
-			Assert.Contains("button FairyTab\n", Screen.Replace("\r", string.Empty));
-			Tap("FairyFollowUp");
+			Game.Tap("Shop");
+			Assert.Contains("button FairyTab\n", Game.Screen);
+			Game.Tap("FairyFollowUp");
 			Assert.Equal(1, SecurePrefs.GetInt(OptionFollow.KEY_OPTION_FOLLOW));
 			Assert.Equal(0, Metal.Player.Player.Instance.Money);
 			Assert.False(Commands.Click("PowerUp"));
 			Assert.Equal(1, SecurePrefs.GetInt(Power.KEY_POWER_LEVEL));
-			Tap("ShopBack");
+			Game.Tap("ShopBack");
 			Assert.False(GameObject.Find("ShopIcon").GetComponent<Animator>().enabled);
 		}
 
@@ -104,23 +93,23 @@ namespace Metal.Tests
 		public void OptionsMuteAndRenameThroughTheServer()
 		{
 			Game.Home();
-			Tap("Sound");
+			Game.Tap("Sound");
 			Assert.Equal(0f, AudioListener.volume);
-			Tap("Option");
-			Tap("OptionSpeaker");
+			Game.Tap("Option");
+			Game.Tap("OptionSpeaker");
 			Assert.Equal(1f, AudioListener.volume);
-			Tap("NameChange");
+			Game.Tap("NameChange");
 			Assert.True(Commands.Type("Name", "abc"));
-			Tap("NameSave");
-			Assert.Contains("ひらがな", Screen);
-			Tap("DialogOK");
+			Game.Tap("NameSave");
+			Assert.Contains("ひらがな", Game.Screen);
+			Game.Tap("DialogOK");
 			Commands.Type("Name", "ばかもの");
-			Tap("NameSave");
-			Game.Wait(() => Screen.Contains("しようできない"));
-			Tap("DialogOK");
+			Game.Tap("NameSave");
+			Game.Wait(() => Game.Screen.Contains("しようできない"));
+			Game.Tap("DialogOK");
 			Commands.Type("Name", "まほうつかい");
-			Tap("NameSave");
-			Game.Wait(() => Screen.Contains("text CurrentName: まほうつかい"));
+			Game.Tap("NameSave");
+			Game.Wait(() => Game.Screen.Contains("text CurrentName: まほうつかい"));
 			Assert.Equal("まほうつかい", SecurePrefs.GetString(Const.KEY_USER_ID));
 		}
 
@@ -130,8 +119,8 @@ namespace Metal.Tests
 			Game.Home();
 			long pid = SecurePrefs.GetLong("playerIdPrefs");
 			Metal.Player.Player.Instance.Money = 500;
-			Tap("Shop");
-			Tap("PowerUp");
+			Game.Tap("Shop");
+			Game.Tap("PowerUp");
 			SecurePrefs.SetString(Const.KEY_USER_ID, "まほう");
 			Game.Restart();
 			Game.Start();

@@ -27,11 +27,6 @@ namespace Metal.Tests
 			server.Stop();
 		}
 
-		private static string Screen
-		{
-			get { return Commands.Screen().Replace("\r", string.Empty); }
-		}
-
 		private static QuestManager Manager
 		{
 			get { return QuestManager.Instance; }
@@ -57,12 +52,6 @@ namespace Metal.Tests
 			Game.Frames(30);
 		}
 
-		private static void Tap(string button)
-		{
-			Assert.True(Commands.Click(button), button + " took no tap");
-			Game.Frames(2);
-		}
-
 		private static Enemy[] Standing
 		{
 			get { return Manager.Enemys.Where(e => e.isActiveAndEnabled && !(e is TreasureBox)).ToArray(); }
@@ -81,7 +70,7 @@ namespace Metal.Tests
 				if (LockOnManager.Instance.IsZoom)
 				{
 					var panels = Engine.AllObjects().Where(o => o.name == "EnemyButton" && o.activeInHierarchy).ToList();
-					Tap("EnemyButton " + (panels.FindIndex(p => p.transform.parent.GetComponent<EnemyInformation>().NameText.text == enemy.Name) + 1));
+					Game.Tap("EnemyButton " + (panels.FindIndex(p => p.transform.parent.GetComponent<EnemyInformation>().NameText.text == enemy.Name) + 1));
 				}
 				PaintUntilDown(enemy);
 			}
@@ -122,7 +111,7 @@ namespace Metal.Tests
 		{
 			Quest();
 			var enemy = Manager.Enemys[0];
-			Assert.Contains("text EnemyName: " + enemy.Name, Screen);
+			Assert.Contains("text EnemyName: " + enemy.Name, Game.Screen);
 			Point(enemy);
 			Game.Frames(30);
 			Assert.True(LockOnManager.Instance.IsZoom);
@@ -138,8 +127,8 @@ namespace Metal.Tests
 			Game.Until(() => Manager.quest.Level == 1 && Manager.Enemys[0].isActiveAndEnabled);
 			Assert.Equal(1, Metal.Player.Player.Instance.ArrivalFloor);
 			Assert.Equal(2, Manager.Enemys.Count(e => e.isActiveAndEnabled && !(e is TreasureBox)));
-			Game.Until(() => Screen.Contains("text ResultGold: " + Metal.Player.Player.Instance.PickUpMoney.ToString("N0")), 2600);
-			Assert.Contains("text ResultQuest: 2", Screen);
+			Game.Until(() => Game.Screen.Contains("text ResultGold: " + Metal.Player.Player.Instance.PickUpMoney.ToString("N0")), 2600);
+			Assert.Contains("text ResultQuest: 2", Game.Screen);
 			Commands.Run("tap 375 600", Game.Frames);
 			Game.Wait(() => Engine.ActiveScene == "Home");
 		}
@@ -151,20 +140,20 @@ namespace Metal.Tests
 			Game.Start();
 			Game.ToScene("Master");
 			Game.Frames(3);
-			Assert.Contains("text OperatingPage1:", Screen);
-			Assert.DoesNotContain("button OperatingPrev", Screen);
+			Assert.Contains("text OperatingPage1:", Game.Screen);
+			Assert.DoesNotContain("button OperatingPrev", Game.Screen);
 			float paused = TimeManager.Instance.Timer.Second;
 			Game.Frames(60);
 			Assert.Equal(paused, TimeManager.Instance.Timer.Second);
-			Tap("OperatingNext");
-			Tap("OperatingPrev");
-			Assert.Contains("text OperatingPage1:", Screen);
-			Tap("OperatingNext");
-			Tap("OperatingNext");
-			Assert.Contains("text OperatingPage3:", Screen);
-			Assert.DoesNotContain("button OperatingNext", Screen);
-			Tap("OperatingStart");
-			Assert.DoesNotContain("Operating", Screen);
+			Game.Tap("OperatingNext");
+			Game.Tap("OperatingPrev");
+			Assert.Contains("text OperatingPage1:", Game.Screen);
+			Game.Tap("OperatingNext");
+			Game.Tap("OperatingNext");
+			Assert.Contains("text OperatingPage3:", Game.Screen);
+			Assert.DoesNotContain("button OperatingNext", Game.Screen);
+			Game.Tap("OperatingStart");
+			Assert.DoesNotContain("Operating", Game.Screen);
 			float last = 0f;
 			for (int i = 0; i < 2400 && QuestManager.running; i++)
 			{
@@ -179,16 +168,16 @@ namespace Metal.Tests
 		public void TheHudShowsTimeLevelGoldBannerMessagesAndTheLog()
 		{
 			Quest(null, () => Game.Frames(2));
-			Assert.Contains("text BattleMessage: スライム があらわれた", Screen);
-			Assert.Contains("text PlayerLevel: 1", Screen);
-			Assert.Contains("text PickUpMoney: 0", Screen);
-			Assert.Contains("text QuestLevel: 1", Screen);
-			Assert.Matches("text Time: 3[0-9]\\.[0-9]{2}", Screen);
+			Assert.Contains("text BattleMessage: スライム があらわれた", Game.Screen);
+			Assert.Contains("text PlayerLevel: 1", Game.Screen);
+			Assert.Contains("text PickUpMoney: 0", Game.Screen);
+			Assert.Contains("text QuestLevel: 1", Game.Screen);
+			Assert.Matches("text Time: 3[0-9]\\.[0-9]{2}", Game.Screen);
 			Debug.LogWarning("ゆうしゃは　ねむっている");
-			Assert.Contains("log <color=yellow>[!]</color> ゆうしゃは　ねむっている", Screen);
+			Assert.Contains("log <color=yellow>[!]</color> ゆうしゃは　ねむっている", Game.Screen);
 			Manager.quest.Next();
 			Game.Frames(1);
-			Assert.Contains("text QuestLevelBanner: Quest 2", Screen);
+			Assert.Contains("text QuestLevelBanner: Quest 2", Game.Screen);
 		}
 
 		[Fact]
@@ -210,7 +199,7 @@ namespace Metal.Tests
 		{
 			Quest(() => SecurePrefs.SetInt("AchieveLevel", 2));
 			var golem = Standing.First(e => e.Name.StartsWith("ゴーレム"));
-			Assert.Contains("text AttackCount:", Screen);
+			Assert.Contains("text AttackCount:", Game.Screen);
 			for (int i = 0; i < 300 && golem.PixelManager.MetalCount == 0; i++)
 			{
 				Point(golem);
@@ -247,7 +236,7 @@ namespace Metal.Tests
 			Assert.Same(enemies[1], LockOnManager.Instance.detection.TargetEnemy);
 			Release();
 			Game.Frames(60);
-			Tap("EnemyButton 3");
+			Game.Tap("EnemyButton 3");
 			Assert.Same(enemies[2], LockOnManager.Instance.detection.TargetEnemy);
 		}
 
@@ -279,7 +268,7 @@ namespace Metal.Tests
 			Assert.Equal(paused, TimeManager.Instance.Timer.Second);
 			Game.Until(() => Manager.Enemys[0].isActiveAndEnabled && Manager.Enemys[0].IsBoss, 400);
 			Assert.Equal(9, SecurePrefs.GetInt("ContactLevel"));
-			Game.Until(() => Screen.Contains("わたしが　おうのなかの　ゆうしゃだ。"), 300);
+			Game.Until(() => Game.Screen.Contains("わたしが　おうのなかの　ゆうしゃだ。"), 300);
 			ClearWave();
 			Assert.Equal(9, SecurePrefs.GetInt("CrushLevel"));
 		}
@@ -295,7 +284,7 @@ namespace Metal.Tests
 			}
 			SecurePrefs.SetInt("AchieveLevel", 345);
 			SecurePrefs.SetInt(Power.KEY_POWER_LEVEL, 150);
-			Tap("Quest");
+			Game.Tap("Quest");
 			Game.Wait(() => Engine.ActiveScene == "Ending" && Manager != null && !Metal.Scene.TransitionManager.Instance.IsFade);
 			var hero = Manager.Enemys[0];
 			Game.Until(() => hero.PixelManager.texture != null && hero.isActiveAndEnabled && !hero.IsAdvent, 400);
@@ -305,15 +294,15 @@ namespace Metal.Tests
 			{
 				Point(hero, (float)Math.Sin(i * 0.7) * 10f, (float)Math.Cos(i * 0.5) * 10f);
 				Engine.Frame();
-				credits |= Screen.Contains("スタッフロール");
+				credits |= Game.Screen.Contains("スタッフロール");
 			}
 			Release();
 			Assert.True(credits);
 			Assert.True(SecurePrefs.HasKey("CrushHero"));
-			Game.Until(() => Screen.Contains("text ResultGold:"), 1500);
+			Game.Until(() => Game.Screen.Contains("text ResultGold:"), 1500);
 			Game.Frames(200);
 			Commands.Run("tap 375 600", Game.Frames);
-			Game.Wait(() => Engine.ActiveScene == "Home" && Screen.Contains("みごとにまおうと"));
+			Game.Wait(() => Engine.ActiveScene == "Home" && Game.Screen.Contains("みごとにまおうと"));
 		}
 	
 		[Fact]
