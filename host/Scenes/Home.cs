@@ -25,6 +25,15 @@ namespace Metal.Host.Scenes
 
 		private static GameObject server;
 
+		private static Owner owner;
+
+		private static Canvas shopCanvas;
+
+		/// <summary>
+		/// The paid buttons, in the order of the Purchaser's product ids.
+		/// </summary>
+		private static Button[] payButtons;
+
 		public static void Build()
 		{
 			Editor.Add<Camera>("Main Camera");
@@ -43,21 +52,21 @@ namespace Metal.Host.Scenes
 			var volume = Editor.Add<VolumeSwitcher>("VolumeSwitcher");
 			volume.Set("soundButton", Editor.Button("Sound", canvas, volume.VolumeSwitching).gameObject.AddComponent<Image>())
 				.Set("soundIcon", Icons("SoundOn", "SoundOff"));
-			var shop = Shop();
+			Shop();
 			var money = Editor.Add<HomeMoneyViewer>("Money", canvas);
 			money.Set("playerMoneyText", Editor.Text("PlayerMoney", money))
 				.Set("pickUpMoneyText", Editor.Text("PickUpMoney", money))
-				.Set("shopMoneyText", Editor.Text("ShopMoney", shop.Item2));
+				.Set("shopMoneyText", Editor.Text("ShopMoney", shopCanvas));
 			var movie = Editor.Add<MovieAdvertiser>("MovieAdvertiser", money);
 			movie.Set("movieAd", Editor.Button("MovieAd", canvas, "どうが", movie.MovieAdShow).gameObject);
 			Editor.Add<HomeAdViewer>("HomeAdViewer");
 			Options();
 			Ranking(register);
-			Purchases(shop.Item1);
+			Purchases();
 			var social = Editor.Add<SocialNetwork>("SocialNetwork");
 			Editor.Button("Twitter", canvas, "ツイート", social.ConnectionTwitter);
 			Editor.Button("Facebook", canvas, "シェア", social.ConnectionFacebook);
-			Tutorials(shop.Item1, shop.Item2, movie);
+			Tutorials();
 		}
 
 		private static Sprite[] Icons(params string[] names)
@@ -68,9 +77,9 @@ namespace Metal.Host.Scenes
 		/// <summary>
 		/// The shop: weapon items, the fairy side behind its tab, the owner who sells them.
 		/// </summary>
-		private static System.Tuple<Owner, Canvas> Shop()
+		private static void Shop()
 		{
-			var shopCanvas = Editor.Canvas("ShopCanvas", canvas, false);
+			shopCanvas = Editor.Canvas("ShopCanvas", canvas, false);
 			var content = Editor.Rect("ShopContent", shopCanvas);
 			Text level;
 
@@ -119,7 +128,7 @@ namespace Metal.Host.Scenes
 				.Set("weaponItem", new[] { powerButton, sizeButton, rapidButton })
 				.Set("optionItem", new[] { optionButton, followButton })
 				.Set("employee", new Employee[] { power, size, rapid, optionLevel, follow });
-			var owner = Editor.Add<Owner>("Owner", content).Set("emplpyee", new Employee[] { power, size, rapid, all, optionLevel, follow });
+			owner = Editor.Add<Owner>("Owner", content).Set("emplpyee", new Employee[] { power, size, rapid, all, optionLevel, follow });
 			powerButton.onClick.AddListener(() => owner.Upgrade(0));
 			sizeButton.onClick.AddListener(() => owner.Upgrade(1));
 			rapidButton.onClick.AddListener(() => owner.Upgrade(2));
@@ -139,10 +148,7 @@ namespace Metal.Host.Scenes
 			shopButton.Set("fairyShop", switcher).Set("checkBuy", check).Set("animator", icon.gameObject.AddComponent<Animator>())
 				.Set("shopCanvas", shopCanvas).Set("shopIcon", icon);
 			payButtons = new[] { powerPay, sizePay, rapidPay, allButton, fairyLevelPay, followPay };
-			return System.Tuple.Create(owner, shopCanvas);
 		}
-
-		private static Button[] payButtons;
 
 		private static void Options()
 		{
@@ -185,7 +191,7 @@ namespace Metal.Host.Scenes
 			Editor.Button("Ranking", canvas, "ランキング", connect.RankingShow);
 		}
 
-		private static void Purchases(Owner owner)
+		private static void Purchases()
 		{
 			var birthday = Editor.Add<BirthdayRegister>("Birthday", canvas, false);
 			birthday.Set("ok", Editor.Button("BirthdayOK", birthday, "OK")).Set("cautionText", Editor.Text("BirthdayCaution", birthday, "ただしく いれてください").gameObject)
@@ -221,7 +227,7 @@ namespace Metal.Host.Scenes
 			return tutorial;
 		}
 
-		private static void Tutorials(Owner owner, Canvas shopCanvas, MovieAdvertiser movie)
+		private static void Tutorials()
 		{
 			var tutorials = new Base[]
 			{
