@@ -87,6 +87,22 @@ namespace Metal.Tests
 		}
 
 		/// <summary>
+		/// A name that is not hiragana, then one with an NG word: each refused with the king's
+		/// message, whose dialog is closed.
+		/// </summary>
+		public static void RefusedNames(string field, string save)
+		{
+			Assert.True(Metal.Host.Commands.Type(field, "abc"));
+			Tap(save);
+			Assert.Contains("ひらがな", Screen);
+			Tap("DialogOK");
+			Metal.Host.Commands.Type(field, "ばかもの");
+			Tap(save);
+			Wait(() => Screen.Contains("しようできない"));
+			Tap("DialogOK");
+		}
+
+		/// <summary>
 		/// Starts the game as the host does: its scenes, then Title.
 		/// </summary>
 		public static void Start()

@@ -61,14 +61,7 @@ namespace Metal.Tests
 			Game.Home();
 			Game.Tap("Ranking");
 			Game.Wait(() => Game.Screen.Contains("RankingNameSave"));
-			Commands.Type("RankingName", "abc");
-			Game.Tap("RankingNameSave");
-			Assert.Contains("ひらがな", Game.Screen);
-			Game.Tap("DialogOK");
-			Commands.Type("RankingName", "ばかもの");
-			Game.Tap("RankingNameSave");
-			Game.Wait(() => Game.Screen.Contains("しようできない"));
-			Game.Tap("DialogOK");
+			Game.RefusedNames("RankingName", "RankingNameSave");
 			Commands.Type("RankingName", "まほう");
 			Game.Tap("RankingNameSave");
 			Game.Wait(() => Game.Screen.Contains("text RankingName: まほう") && Game.Screen.Contains("button RankingBack\n"));

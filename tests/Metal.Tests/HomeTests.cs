@@ -99,14 +99,7 @@ namespace Metal.Tests
 			Game.Tap("OptionSpeaker");
 			Assert.Equal(1f, AudioListener.volume);
 			Game.Tap("NameChange");
-			Assert.True(Commands.Type("Name", "abc"));
-			Game.Tap("NameSave");
-			Assert.Contains("ひらがな", Game.Screen);
-			Game.Tap("DialogOK");
-			Commands.Type("Name", "ばかもの");
-			Game.Tap("NameSave");
-			Game.Wait(() => Game.Screen.Contains("しようできない"));
-			Game.Tap("DialogOK");
+			Game.RefusedNames("Name", "NameSave");
 			Commands.Type("Name", "まほうつかい");
 			Game.Tap("NameSave");
 			Game.Wait(() => Game.Screen.Contains("text CurrentName: まほうつかい"));
