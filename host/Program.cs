@@ -53,6 +53,7 @@ namespace Metal.Host
 					}
 				}
 			};
+			frames(1);
 			while (!lines.IsCompleted)
 			{
 				string line;

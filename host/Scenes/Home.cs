@@ -106,7 +106,7 @@ namespace Metal.Host.Scenes
 			all.Set("fullsetButton", allButton).Set("text", Editor.Text("WeaponAllText", allButton, "ぜんぶ強化 240円")).Set("fullsetIcon", Editor.Image("WeaponAllIcon", allButton));
 			var powerPay = Editor.Button("PowerPay", power, "120円");
 
-			var fairyShop = Editor.Rect("FairySide", content);
+			var fairyShop = Editor.Rect("FairyShop", content, false);
 			var optionLevel = Editor.Add<OptionLevel>("FairyLevelItem", content);
 			var optionButton = Editor.Button("FairyLevelUp", fairyShop);
 			optionLevel.Set("optionLevel", optionButton).Set("levelText", Editor.Text("FairyLevel", optionButton)).Set("costText", Editor.Text("FairyLevelCost", optionButton));
@@ -137,7 +137,7 @@ namespace Metal.Host.Scenes
 
 			var switcher = content.gameObject.AddComponent<FairyShopSwitcher>();
 			var tab = Editor.Button("FairyTab", content, switcher.SwitchShop);
-			switcher.Set("checkBuy", check).Set("animator", content.gameObject.AddComponent<Animator>()).Set("fairyShop", Editor.Object("FairyShop", content, false))
+			switcher.Set("checkBuy", check).Set("animator", content.gameObject.AddComponent<Animator>()).Set("fairyShop", fairyShop.gameObject)
 				.Set("fairyShopBackPanel", Editor.Object("FairyShopBackPanel", content, false)).Set("switchButtonText", Editor.Text("FairyTabLabel", tab))
 				.Set("switchButton", tab).Set("switchButtonFrame", Editor.Image("FairyTabFrame", tab)).Set("frame", Editor.Image("FairyFrame", content));
 
@@ -194,7 +194,9 @@ namespace Metal.Host.Scenes
 		private static void Purchases()
 		{
 			var birthday = Editor.Add<BirthdayRegister>("Birthday", canvas, false);
-			birthday.Set("ok", Editor.Button("BirthdayOK", birthday, "OK")).Set("cautionText", Editor.Text("BirthdayCaution", birthday, "ただしく いれてください").gameObject)
+			var caution = Editor.Text("BirthdayCaution", birthday, "ただしく いれてください").gameObject;
+			caution.SetActive(false);
+			birthday.Set("ok", Editor.Button("BirthdayOK", birthday, "OK")).Set("cautionText", caution)
 				.Set("year", Editor.Input("BirthdayYear", birthday)).Set("month", Editor.Input("BirthdayMonth", birthday));
 			var purchaser = Editor.Add<Purchaser>("Purchaser");
 			purchaser.Set("owner", owner).Set("dialog", dialog).Set("birthdayRegister", birthday)
@@ -254,7 +256,7 @@ namespace Metal.Host.Scenes
 			};
 			Editor.Add<TutorialPriority>("TutorialPriority").Set("tutorials", tutorials);
 			var terms = Tutorial<Terms>("Terms");
-			terms.Set("okButton", Editor.Button("TermsOK", terms.GetComponentInChildren<Canvas>(), "OK")).Set("mask", Editor.Button("TermsMask", terms.GetComponentInChildren<Canvas>()));
+			terms.Set("okButton", Editor.Button("TermsOK", terms.GetComponentInChildren<Canvas>(), "OK")).Set("mask", Editor.Button("TermsBackdrop", terms.GetComponentInChildren<Canvas>()));
 			Editor.Button("TermsOpen", canvas, "きやく", terms.OnClick);
 		}
 

@@ -162,6 +162,7 @@ namespace Metal.Host.Scenes
 			for (int i = 0; i < enemies.Length; i++)
 			{
 				var slot = i < Slots || enemies.Length == 1 ? Editor.Add<Enemy>("Enemy" + i) : Editor.Add<TreasureBox>("TreasureBox");
+				slot.enabled = enemies.Length > 1;
 				var gloss = Editor.Add<EnemyGloss>("Gloss", slot);
 				gloss.Set("mesh", gloss.gameObject.AddComponent<MeshRenderer>());
 				slot.Set("gloss", gloss).Set("weapon", weapon).Set("counterPrefab", counter).Set("informationPrefab", information).Set("healingEffectPrefab", healing);

@@ -63,14 +63,13 @@ namespace Metal.Tests
 			Game.Tap("PowerUp");
 			Game.Tap("SizeUp");
 			Game.Tap("RapidUp");
-			Game.Tap("FairyLevelUp");
-			Assert.Equal(1300 - 100 - 110 - 120 - 100, Metal.Player.Player.Instance.Money);
+			Assert.False(Commands.Click("FairyLevelUp"));
+			Assert.Equal(1300 - 100 - 110 - 120, Metal.Player.Player.Instance.Money);
 			Assert.Equal(1, SecurePrefs.GetInt(Power.KEY_POWER_LEVEL));
 			Assert.Equal(1, SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL));
 			Assert.Equal(1, SecurePrefs.GetInt(Rapid.KEY_RAPID_LEVEL));
-			Assert.Equal(1, SecurePrefs.GetInt(OptionLevel.KEY_OPTION_LEVEL));
+			Assert.Equal(0, SecurePrefs.GetInt(OptionLevel.KEY_OPTION_LEVEL));
 			Assert.Contains("text PowerCost: 108G", Game.Screen);
-			Assert.False(Commands.Click("FairyFollowUp"));
 			Input.PressKey(KeyCode.Escape);
 			Game.Frames(2);
 			Assert.DoesNotContain("ShopBack", Game.Screen);
@@ -80,6 +79,8 @@ namespace Metal.Tests
 			Metal.Player.Player.Instance.Money = 1050;
 			Game.Tap("Shop");
 			Assert.Contains("button FairyTab\n", Game.Screen);
+			Assert.False(Commands.Click("FairyFollowUp"));
+			Game.Tap("FairyTab");
 			Game.Tap("FairyFollowUp");
 			Assert.Equal(1, SecurePrefs.GetInt(OptionFollow.KEY_OPTION_FOLLOW));
 			Assert.Equal(0, Metal.Player.Player.Instance.Money);

@@ -25,6 +25,7 @@ namespace Metal.Tests
 		public void Dispose()
 		{
 			server.Stop();
+			Assert.Empty(Engine.Errors);
 		}
 
 		private static QuestManager Manager
@@ -289,6 +290,7 @@ namespace Metal.Tests
 			var hero = Manager.Enemys[0];
 			Game.Until(() => hero.PixelManager.texture != null && hero.isActiveAndEnabled && !hero.IsAdvent, 400);
 			Assert.Equal("ゆうしゃ", hero.Name);
+			Assert.Contains("text EnemyName: ゆうしゃ", Game.Screen);
 			bool credits = false;
 			for (int i = 0; i < 3000 && !SecurePrefs.HasKey("CrushHero"); i++)
 			{
