@@ -79,7 +79,10 @@ namespace Metal.Audio
 				return;
 			}
 
-			StopMusic(fade);
+			if (current != name)
+			{
+				StopMusic(fade);
+			}
 
 			current = name;
 

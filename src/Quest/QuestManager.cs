@@ -208,6 +208,7 @@ namespace Metal.Quest
         private IEnumerator Start()
         {
             enemyCreator.CreateEnemys();
+            playerStartLevel = SingletonBehaviour<Player.Player>.Instance.Level;
             SecurePrefs.SetInt(Const.KEY_VIEW_AD, 0);
 
             SingletonBehaviour<AudioManager>.Instance.PlayMusic("bgm_btl_01");

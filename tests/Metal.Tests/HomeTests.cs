@@ -1,3 +1,4 @@
+using Metal.Audio;
 using Metal.Gui.Home.Shop.Items;
 using Metal.Host;
 using Metal.Security;
@@ -94,11 +95,17 @@ namespace Metal.Tests
 		public void OptionsMuteAndRenameThroughTheServer()
 		{
 			Game.Home();
+			Game.Frames(60);
+			Assert.True(AudioManager.Instance.Playing("bgm_home_01"));
 			Game.Tap("Sound");
 			Assert.Equal(0f, AudioListener.volume);
+			Game.Frames(60);
+			Game.Tap("Sound");
+			Game.Frames(60);
+			Assert.True(AudioManager.Instance.Playing("bgm_home_01"));
 			Game.Tap("Option");
 			Game.Tap("OptionSpeaker");
-			Assert.Equal(1f, AudioListener.volume);
+			Assert.Equal(0f, AudioListener.volume);
 			Game.Tap("NameChange");
 			Game.RefusedNames("Name", "NameSave");
 			Commands.Type("Name", "まほうつかい");

@@ -121,6 +121,7 @@ namespace Metal.Tests
 			Game.Frames(30);
 			Assert.True(enemy.PixelManager.MetalCount > 0);
 			Assert.True(enemy.Life < enemy.Health);
+			int level = Metal.Player.Player.Instance.Level;
 			PaintUntilDown(enemy);
 			Release();
 			Assert.True(enemy.Life / enemy.Health <= enemy.DieHealthRatio);
@@ -128,6 +129,9 @@ namespace Metal.Tests
 			Game.Until(() => Manager.quest.Level == 1 && Manager.Enemys[0].isActiveAndEnabled);
 			Assert.Equal(1, Metal.Player.Player.Instance.ArrivalFloor);
 			Assert.Equal(2, Manager.Enemys.Count(e => e.isActiveAndEnabled && !(e is TreasureBox)));
+			Assert.Equal(level, Metal.Player.Player.Instance.Level);
+			Game.Until(() => Game.Screen.Contains("があらわれた"));
+			Assert.DoesNotContain("レベルが", Game.Screen);
 			Game.Until(() => Game.Screen.Contains("text ResultGold: " + Metal.Player.Player.Instance.PickUpMoney.ToString("N0")), 2600);
 			Assert.Contains("text ResultQuest: 2", Game.Screen);
 			Commands.Run("tap 375 600", Game.Frames);
