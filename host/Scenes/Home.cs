@@ -107,14 +107,14 @@ namespace Metal.Host.Scenes
 			var powerPay = Editor.Button("PowerPay", power, "120円");
 
 			var fairyShop = Editor.Rect("FairyShop", content, false);
-			var optionLevel = Editor.Add<OptionLevel>("FairyLevelItem", content);
-			var optionButton = Editor.Button("FairyLevelUp", fairyShop);
+			var optionLevel = Editor.Add<OptionLevel>("FairyLevelItem", fairyShop);
+			var optionButton = Editor.Button("FairyLevelUp", optionLevel);
 			optionLevel.Set("optionLevel", optionButton).Set("levelText", Editor.Text("FairyLevel", optionButton)).Set("costText", Editor.Text("FairyLevelCost", optionButton));
-			var fairyLevelPay = Editor.Button("FairyLevelPay", fairyShop, "240円");
+			var fairyLevelPay = Editor.Button("FairyLevelPay", optionLevel, "240円");
 
-			var follow = Editor.Add<OptionFollow>("FairyFollowItem", content);
-			var followButton = Editor.Button("FairyFollowUp", fairyShop);
-			var followPay = Editor.Button("FairyFollowPay", fairyShop);
+			var follow = Editor.Add<OptionFollow>("FairyFollowItem", fairyShop);
+			var followButton = Editor.Button("FairyFollowUp", follow);
+			var followPay = Editor.Button("FairyFollowPay", follow);
 			Editor.Text("FairyFollowPayLabel", followPay);
 			follow.Set("optionFollow", followButton).Set("payFollowItem", followPay).Set("payText", Editor.Text("FairyFollowPayText", followPay, "240円"))
 				.Set("options", Enumerable.Range(1, 5).Select(i => Editor.Image("Fairy" + i, fairyShop)).ToArray())

@@ -198,14 +198,12 @@ namespace Metal.Host.Scenes
 			var mask = Editor.Add<InputMask>("OperatingMask", canvas);
 			mask.Set("finger", Editor.Rect("OperatingFinger", mask)).Set("panels", Enumerable.Range(0, 4).Select(i => Editor.Rect("OperatingPanel" + i, mask)).ToArray());
 			var pages = new[] { "ゆびで　てきをおさえて　ロックオン", "おさえたまま　まほうのふでで　ぬる", "はしへ　スワイプで　つぎのてきへ" };
+			var frames = pages.Select((text, i) => Editor.Text("OperatingPage" + (i + 1), canvas, text).gameObject).ToArray();
+			Array.ForEach(frames, frame => frame.SetActive(false));
 			operating.Set("canvas", canvas).Set("inputMask", mask).Set("message", Editor.Object("OperatingMessage", canvas))
-				.Set("frames", pages.Select((text, i) => Editor.Text("OperatingPage" + (i + 1), canvas, text).gameObject).ToArray())
+				.Set("frames", frames)
 				.Set("prevButton", Editor.Button("OperatingPrev", canvas, "まえ")).Set("nextButton", Editor.Button("OperatingNext", canvas, "つぎ"))
 				.Set("startButton", Editor.Button("OperatingStart", canvas, "スタート")).Set("quitButton", Editor.Button("OperatingQuit", canvas, "とじる"));
-			foreach (var frame in (GameObject[])typeof(Operating).GetField("frames", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(operating))
-			{
-				frame.SetActive(false);
-			}
 		}
 
 		private static GameObject ResultDialog()

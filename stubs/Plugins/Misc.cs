@@ -45,9 +45,6 @@ public static class ApplicationChrome
 	{
 		Unknown,
 		Visible,
-		VisibleOverContent,
-		TranslucentOverContent,
-		Hidden,
 	}
 
 	public static States statusBarState = States.Unknown;

@@ -540,7 +540,7 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (coroutine.realtime ? Time.realtimeSinceStartup < coroutine.resumeAt : Time.time < coroutine.resumeAt)
+				if (Time.time < coroutine.resumeAt)
 				{
 					continue;
 				}
@@ -553,7 +553,6 @@ namespace UnityEngine
 			coroutine.frame = Time.frameCount;
 			coroutine.wait = null;
 			coroutine.endOfFrame = false;
-			coroutine.realtime = false;
 			coroutine.resumeAt = float.MinValue;
 			while (coroutine.stack.Count > 0 && !coroutine.done)
 			{
@@ -578,12 +577,6 @@ namespace UnityEngine
 				if (current is WaitForSeconds)
 				{
 					coroutine.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
-					return;
-				}
-				if (current is WaitForSecondsRealtime)
-				{
-					coroutine.realtime = true;
-					coroutine.resumeAt = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)current).seconds;
 					return;
 				}
 				if (current is WaitForEndOfFrame)
@@ -682,8 +675,6 @@ namespace UnityEngine
 
 		internal bool endOfFrame;
 
-		internal bool realtime;
-
 		internal float resumeAt;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -700,16 +691,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds)
 		{
 			this.seconds = seconds;
-		}
-	}
-
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float seconds;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			seconds = time;
 		}
 	}
 

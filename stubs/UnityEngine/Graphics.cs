@@ -67,11 +67,6 @@ namespace UnityEngine
 			return pixels[y * width + x];
 		}
 
-		public Color[] GetPixels()
-		{
-			return (Color[])pixels.Clone();
-		}
-
 		public void SetPixels(Color[] colors)
 		{
 			Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
@@ -334,8 +329,6 @@ namespace UnityEngine
 	/// </summary>
 	public class Animator : Behaviour
 	{
-		private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
 		private int state = StringToHash("Default");
 
 		private float normalizedTime;
@@ -365,13 +358,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value)
 		{
-			bools[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			return bools.TryGetValue(name, out value) && value;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -437,8 +423,6 @@ namespace UnityEngine
 
 		private float radius = 1f;
 
-		public int emitted;
-
 		public ShapeModule shape
 		{
 			get { return new ShapeModule { system = this }; }
@@ -446,7 +430,6 @@ namespace UnityEngine
 
 		public void Emit(int count)
 		{
-			emitted += count;
 		}
 	}
 

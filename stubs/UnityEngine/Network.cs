@@ -274,7 +274,7 @@ namespace UnityEngine
 	/// <summary>
 	/// A real HTTP POST on a worker thread; isDone, text and error once it has answered.
 	/// </summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		private volatile bool done;
 
@@ -347,10 +347,6 @@ namespace UnityEngine
 				text = string.Empty;
 			}
 			done = true;
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 

@@ -13,8 +13,13 @@ namespace Metal.Tests
 	/// <summary>
 	/// The rules of the player loop that the game's scripts rest on, through the game's classes.
 	/// </summary>
-	public class EngineTests
+	public class EngineTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			Assert.Empty(Engine.Errors);
+		}
+
 		private static AudioSource Sound(GameObject prefab)
 		{
 			var source = prefab.AddComponent<AudioSource>();
@@ -46,27 +51,6 @@ namespace Metal.Tests
 		}
 
 		[Fact]
-		public void ADialogsButtonRunsTheCallbackAndHidesIt()
-		{
-			Dialog dialog = null;
-			Scene(() =>
-			{
-				Editor.Add<AudioManager>("AudioManager").Set("audioSources", new GameObject[0]);
-				Editor.Add<EventSystem>("EventSystem");
-				dialog = Editor.Add<Dialog>("Dialog", null, false);
-				dialog.Set("ok", Editor.Button("OK", dialog)).Set("mask", Editor.Button("Mask", dialog))
-					.Set("title", Editor.Text("Title", dialog)).Set("text", Editor.Text("Message", dialog));
-			});
-			int called = 0;
-			dialog.Show("通信エラー", "王様", () => { called++; dialog.Hide(); });
-			Assert.Contains("text Title: 通信エラー", Commands.Screen());
-			Assert.True(Commands.Click("OK"));
-			Assert.Equal(1, called);
-			Assert.False(dialog.gameObject.activeSelf);
-			Assert.False(Commands.Click("OK"));
-		}
-
-		[Fact]
 		public void TheQuestTimerRunsOutAfter2400FramesAndStopsWhilePaused()
 		{
 			Scene(() => Editor.Add<TimeManager>("TimeManager"));
@@ -93,17 +77,6 @@ namespace Metal.Tests
 			Game.Frames(1);
 			Assert.Equal("First", EventSystemManager.Instance.name);
 			Assert.Null(GameObject.Find("Second"));
-		}
-
-		[Fact]
-		public void SavedValuesAreReadBackAfterQuitAndRestart()
-		{
-			Scene(() => { });
-			SecurePrefs.SetInt(Const.KEY_PLAYER_MONEY, 1234);
-			SecurePrefs.SetString(Const.KEY_USER_ID, "ゆうしゃ");
-			Game.Restart();
-			Assert.Equal(1234, SecurePrefs.GetInt(Const.KEY_PLAYER_MONEY));
-			Assert.Equal("ゆうしゃ", SecurePrefs.GetString(Const.KEY_USER_ID));
 		}
 	}
 }

@@ -19,6 +19,7 @@ namespace Metal.Tests
 		public void Dispose()
 		{
 			server.Stop();
+			Assert.Empty(Engine.Errors);
 		}
 
 		/// <summary>

@@ -17,6 +17,7 @@ namespace Metal.Tests
 		public void Dispose()
 		{
 			server.Stop();
+			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]

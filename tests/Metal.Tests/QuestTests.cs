@@ -246,19 +246,6 @@ namespace Metal.Tests
 		}
 
 		[Fact]
-		public void ATreasureBoxOpensOnTheFirstHitAndPaysTheGoldOfTheEnemiesPresent()
-		{
-			Quest(null, () => Manager.quest.Partys[0].treasureBoxPercent = 100);
-			var box = Manager.Enemys[Battle.Slots];
-			Assert.True(box.isActiveAndEnabled);
-			int gold = Standing.Sum(e => e.Money);
-			Point(box);
-			Game.Until(() => TreasureBox.IsOpen(box));
-			Assert.InRange(Metal.Player.Player.Instance.PickUpMoney, (int)(gold * 1.05f), (int)(gold * 1.25f));
-			Game.Until(() => !box.gameObject.activeSelf, 200);
-		}
-
-		[Fact]
 		public void EveryTenthLevelABossEntersAndItsDefeatIsRecorded()
 		{
 			Quest(() =>
@@ -350,7 +337,12 @@ namespace Metal.Tests
 				Engine.Frame();
 			}
 			Assert.True(TreasureBox.IsOpen(box));
-			Assert.InRange(Metal.Player.Player.Instance.PickUpMoney - before, (int)(gold * 1.05f), (int)(gold * 1.25f));
+			int paid = Metal.Player.Player.Instance.PickUpMoney - before;
+			Assert.InRange(paid, (int)(gold * 1.05f), (int)(gold * 1.25f));
+			Point(box);
+			Game.Frames(30);
+			Assert.Equal(before + paid, Metal.Player.Player.Instance.PickUpMoney);
+			Game.Until(() => !box.gameObject.activeSelf, 200);
 		}
 	}
 }

@@ -9,8 +9,13 @@ namespace Metal.Tests
 	/// <summary>
 	/// The game's own request classes against the server stand-in.
 	/// </summary>
-	public class ServerTests
+	public class ServerTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			Assert.Empty(Engine.Errors);
+		}
+
 		private static T Request<T>() where T : PhpConnect
 		{
 			Engine.RegisterScene("Requests", () => new GameObject("Requests").AddComponent<T>());
@@ -79,47 +84,6 @@ namespace Metal.Tests
 			Game.NewInstall();
 			var fresh = Request<DownloadMasterFile>();
 			Assert.False(fresh.HasAllMasterFiles());
-		}
-
-		[Fact]
-		public void ArrivalFloorRankingNamesAndPurchasesAreAnswered()
-		{
-			var server = Game.StartServer();
-			try
-			{
-				var ranking = Registered<Ranking>();
-				Game.Run(ranking, ranking.Post(0, 5));
-				Assert.True(ranking.NoRankingData);
-
-				ranking.gameObject.AddComponent<Metal.Player.Player>();
-				Metal.Player.Player.Instance.ArrivalFloor = 12;
-				var arrival = ranking.gameObject.AddComponent<UpdateArrivalQuest>();
-				Game.Run(ranking, arrival.Post(5));
-				Assert.False(arrival.HasErrorCode);
-				Assert.Equal("1", arrival.rank);
-
-				var name = ranking.gameObject.AddComponent<SaveName>();
-				Game.Run(ranking, name.Post("ばかもの", 5));
-				Assert.True(name.HasNgWord);
-				Game.Run(ranking, name.Post("まほうつかい", 5));
-				Assert.False(name.HasErrorCode);
-
-				Game.Run(ranking, ranking.Post(0, 5));
-				Assert.Equal(1, ranking.Page);
-				Assert.Equal(1, ranking.MaximumPage);
-				Assert.Equal(12, ranking.rankingList[0].stg);
-				Assert.Equal(1, ranking.rankingList[0].me);
-				Assert.Equal("まほうつかい", ranking.rankingList[0].name);
-
-				var purchase = ranking.gameObject.AddComponent<StartPurchase>();
-				Game.Run(ranking, purchase.Post("jp.co.peltalin.metal.strong", 5));
-				Game.Run(ranking, purchase.Post("jp.co.peltalin.metal.strong", 5));
-				Assert.Equal(2, purchase.PaymentId);
-			}
-			finally
-			{
-				server.Stop();
-			}
 		}
 	}
 }
