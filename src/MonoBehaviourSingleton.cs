@@ -79,8 +79,6 @@ namespace Metal
 				_instance = null;
 				GC.Collect();
 			}
-
-			_instance = null;
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Metal.Data
 				contents = Regex.Replace(contents, "\r\n|\r|\n", "\n");
 
 				//  カンマだけの空行を削除
-				contents = Regex.Replace(contents, @"\n,*\n", "\n");
+				contents = Regex.Replace(contents, @"\n,*(?=\n)", string.Empty);
 
 				//  連続する改行を1つにまとめる
 				contents = Regex.Replace(contents, @"\n{2,}", "\n");

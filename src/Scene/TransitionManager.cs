@@ -12,7 +12,7 @@ namespace Metal.Scene
 
 		private Color fadeColor = Color.black;
 
-		private readonly Rect fadeTextureRect = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
+		private Rect fadeTextureRect { get { return new Rect(0.0f, 0.0f, Screen.width, Screen.height); } }
 
 		private float fadeAlpha = 0.0f;
 

@@ -137,6 +137,23 @@ namespace Metal.Tests
 		}
 
 		[Fact]
+		public void AWeaponTutorialCutShortByQuittingGivesItsGoldAndLevelsOnTheNextStart()
+		{
+			Game.Home();
+			SecurePrefs.DeleteKey("FirstQuest");
+			BackHome();
+			Game.Frames(200);
+			Touch(375, 100);
+			Game.Restart();
+			Game.Start();
+			Game.ToScene("Home");
+			Assert.Equal(2, SecurePrefs.GetInt(Power.KEY_POWER_LEVEL));
+			Assert.Equal(2, SecurePrefs.GetInt(Rapid.KEY_RAPID_LEVEL));
+			Assert.Equal(2, SecurePrefs.GetInt(Size.KEY_SIZE_LEVEL));
+			Assert.Equal(250, Metal.Player.Player.Instance.Money);
+		}
+
+		[Fact]
 		public void TheAdTutorialEndsOnTheRewardedVideoWhichPaysGold()
 		{
 			Game.Home();

@@ -110,7 +110,14 @@ namespace Metal.Tests
 		[Fact]
 		public void AQuestLocksOnFreezesEnemiesEarnsAndEndsWithTheResult()
 		{
-			Quest();
+			int rows = 0;
+			Quest(() =>
+			{
+				var questCsv = System.IO.Path.Combine(Application.persistentDataPath, "Parameter/Quest.csv");
+				rows = System.IO.File.ReadAllLines(questCsv).Count(line => line.Length > 0) - 1;
+				System.IO.File.AppendAllText(questCsv, ",,,,,,,,,,,,\n,,,,,,,,,,,,\n");
+			});
+			Assert.Equal(rows, Manager.quest.Partys.Length);
 			var enemy = Manager.Enemys[0];
 			Assert.Contains("text EnemyName: " + enemy.Name, Game.Screen);
 			Point(enemy);

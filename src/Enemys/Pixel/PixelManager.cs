@@ -120,8 +120,7 @@ namespace Metal.Enemys.Pixel
             {
                 int x = (a.x - b.x);
                 int y = (a.y - b.y);
-                // Returns the squared distance, not the distance; e.g. (0,0) to (3,4) gives 25.
-                return x * x + y * y;
+                return Mathf.Sqrt(x * x + y * y);
             }
 
             /// <summary>

@@ -121,9 +121,9 @@ namespace Metal.Enemys.Pixel
             // work per cell.
             mesh.uv2 = index;
             mesh.triangles = triangles;
-            // Fixed bounds cover the whole 48x48 grid, so culling never needs recomputing as cubes
-            // change size.
-            mesh.bounds = new Bounds(Vector3.zero, new Vector3(PixelManager.LIMIT_PIXEL_WIDTH, PixelManager.LIMIT_PIXEL_HEIGHT));
+            // Fixed bounds cover the whole 48x48 grid, rows upward from the origin and both cube
+            // layers, so culling never needs recomputing as cubes change size.
+            mesh.bounds = new Bounds(new Vector3(0.0f, (PixelManager.LIMIT_PIXEL_HEIGHT - 1) / 2.0f, 0.5f), new Vector3(PixelManager.LIMIT_PIXEL_WIDTH, PixelManager.LIMIT_PIXEL_HEIGHT, 2.0f));
             MeshRenderer.sortingLayerName = "Enemy";
         }
 

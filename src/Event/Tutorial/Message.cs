@@ -70,13 +70,14 @@ namespace Metal.Event.Tutorial
 
         public override IEnumerator Execute()
         {
-            // The sound loops from typing start to typing complete; the whole object is destroyed
-            // once the sequence ends.
+            // The sound loops from typing start to typing complete; the sound and this object are
+            // destroyed once the sequence ends.
             textScrollSound = Instantiate(textScrollSoundPrefab).GetComponent<AudioSource>();
             textScrollSound.loop = true;
             typefaceAnimator.onStart.AddListener(() => textScrollSound.Play());
             typefaceAnimator.onComplete.AddListener(() => textScrollSound.Stop());
             yield return base.Execute();
+            Destroy(textScrollSound.gameObject);
             Destroy(gameObject);
         }
     }

@@ -40,7 +40,7 @@ namespace Metal.Event.Tutorial
         {
             // Same resume logic as the fairy tutorial: grant 1000 gold once, then bring power,
             // rapid and size up to level 2.
-            if (!SecurePrefs.HasKey("FirstQuest"))
+            if (!SecurePrefs.HasKey("FirstQuest") || SecurePrefs.HasKey(GetType().ToString()))
             {
                 if (!SecurePrefs.HasKey(GetType().ToString()))
                 {
@@ -85,8 +85,8 @@ namespace Metal.Event.Tutorial
 
         protected override IEnumerator Sequence()
         {
-            // Setting "FirstQuest" at the start ends eligibility for this tutorial and for the
-            // controls guide.
+            // Setting "FirstQuest" at the start ends the controls guide; this tutorial's own key
+            // makes CanExecute finish an interrupted run instead of replaying it.
             SecurePrefs.SetInt("FirstQuest", ConstInt.ONE);
             SecurePrefs.SetInt(GetType().ToString(), ConstInt.ZERO);
             // Vertical scrolling is locked so the button positions stay under the mask holes until
