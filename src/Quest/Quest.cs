@@ -184,15 +184,15 @@ namespace Metal.Quest
         /// </summary>
         public void Next()
         {
-            // Reading Partys first guarantees floorLevel has been set from the save before it is
+            // Reading FloorLevel and Floor restores them from the save before they are
             // incremented.
-            floorLevel++;
+            floorLevel = FloorLevel + 1;
             // Wrapping past the last party starts the next floor at level 0, keeping Level
             // continuous.
             if (floorLevel >= Partys.Length)
             {
                 floorLevel = 0;
-                floor++;
+                floor = Floor + 1;
             }
 
             OnNext();

@@ -823,6 +823,7 @@ namespace Metal.Quest
             }
 
             GetExperienceMessage();
+            Reward();
 
             if (playerStartLevel < Player.Player.Instance.Level)
             {

@@ -111,6 +111,7 @@ namespace Metal.Zoom
             }
 
             // Scans upward from the current index for the nearest active enemy to the right.
+            nextTargetNumber = EnemyNumber;
             for (var i = 1; EnemyNumber + i < SingletonBehaviour<QuestManager>.Instance.Enemys.Length; ++i)
             {
                 if (SingletonBehaviour<QuestManager>.Instance.Enemys[EnemyNumber + i].isActiveAndEnabled)
@@ -119,9 +120,9 @@ namespace Metal.Zoom
                     break;
                 }
             }
-            // If the scan found nothing, nextTargetNumber still holds its previous value, so this
-            // check decides whether a switch happens.
-            if (SingletonBehaviour<QuestManager>.Instance.Enemys[nextTargetNumber].isActiveAndEnabled)
+            // If the scan found nothing, nextTargetNumber is still the current index and no switch
+            // happens.
+            if (nextTargetNumber != EnemyNumber && SingletonBehaviour<QuestManager>.Instance.Enemys[nextTargetNumber].isActiveAndEnabled)
             {
                 ChangeTarget(nextTargetNumber);
                 return true;
@@ -137,6 +138,7 @@ namespace Metal.Zoom
             }
 
             // Scans downward from the current index for the nearest active enemy to the left.
+            nextTargetNumber = EnemyNumber;
             for (var i = 1; EnemyNumber - i >= 0; ++i)
             {
                 if (SingletonBehaviour<QuestManager>.Instance.Enemys[EnemyNumber - i].isActiveAndEnabled)
@@ -145,7 +147,7 @@ namespace Metal.Zoom
                     break;
                 }
             }
-            if (SingletonBehaviour<QuestManager>.Instance.Enemys[nextTargetNumber].isActiveAndEnabled)
+            if (nextTargetNumber != EnemyNumber && SingletonBehaviour<QuestManager>.Instance.Enemys[nextTargetNumber].isActiveAndEnabled)
             {
                 ChangeTarget(nextTargetNumber);
                 return true;

@@ -208,6 +208,7 @@ namespace Metal.Zoom
             }
             CameraTransform.position = destinationPos;
             CameraTransform.SetPositionZ(destinationPos.z);
+            destinationPosition = destinationPos;
             // IsZoom is set only once the camera has arrived, so edge switching cannot start
             // partway through a zoom.
             IsZoom = true;
@@ -280,6 +281,10 @@ namespace Metal.Zoom
                 if (IsAction)
                 {
                     VisibledNormalGuid();
+                }
+                else
+                {
+                    UnVisibledGuid();
                 }
             }
         }

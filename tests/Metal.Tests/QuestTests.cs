@@ -144,6 +144,17 @@ namespace Metal.Tests
 			Commands.Run("tap 375 600", Game.Frames);
 			Game.Wait(() => Engine.ActiveScene == "Home");
 		}
+
+		[Fact]
+		public void AWaveWhoseExperienceRaisesTheHerosLevelSaysSo()
+		{
+			Quest();
+			int level = Metal.Player.Player.Instance.Level;
+			Metal.Player.Player.Instance.Experience = 100 - Manager.Enemys[0].Experience;
+			ClearWave();
+			Game.Until(() => Game.Screen.Contains("レベルが１あがった！"), 300);
+			Assert.Equal(level + 1, Metal.Player.Player.Instance.Level);
+		}
 	
 		[Fact]
 		public void TheFirstQuestShowsTheControlsGuidePausedAndEndsAt32Seconds()
@@ -235,21 +246,35 @@ namespace Metal.Tests
 		[Fact]
 		public void SwipingToTheEdgeOrTappingAPanelSwitchesTheTarget()
 		{
-			Quest(() => SecurePrefs.SetInt("AchieveLevel", 2));
+			Quest(() => SecurePrefs.SetInt("AchieveLevel", 2), () => Manager.quest.Current.treasureBoxPercent = 0);
 			var enemies = Standing;
 			Point(enemies[0]);
 			Game.Until(() => LockOnManager.Instance.IsZoom);
 			Assert.Same(enemies[0], LockOnManager.Instance.detection.TargetEnemy);
-			for (int x = 500; x < 740; x += 20)
-			{
-				Input.SetPointer(true, x, Input.mousePosition.y);
-				Engine.Frame();
-			}
+			Swipe(500, 740);
 			Assert.Same(enemies[1], LockOnManager.Instance.detection.TargetEnemy);
 			Release();
 			Game.Frames(60);
 			Game.Tap("EnemyButton 3");
 			Assert.Same(enemies[2], LockOnManager.Instance.detection.TargetEnemy);
+			Swipe(500, 740);
+			Assert.Same(enemies[2], LockOnManager.Instance.detection.TargetEnemy);
+			Release();
+			Game.Tap("EnemyButton 1");
+			Swipe(250, 10);
+			Assert.Same(enemies[0], LockOnManager.Instance.detection.TargetEnemy);
+		}
+
+		/// <summary>
+		/// The finger held and moved sideways from one x to another.
+		/// </summary>
+		private static void Swipe(int from, int to)
+		{
+			for (int x = from; x != to; x += Math.Sign(to - from) * 20)
+			{
+				Input.SetPointer(true, x, Input.mousePosition.y);
+				Engine.Frame();
+			}
 		}
 
 		[Fact]
@@ -268,8 +293,16 @@ namespace Metal.Tests
 			Game.Until(() => Manager.Enemys[0].isActiveAndEnabled && Manager.Enemys[0].IsBoss, 400);
 			Assert.Equal(9, SecurePrefs.GetInt("ContactLevel"));
 			Game.Until(() => Game.Screen.Contains("わたしが　おうのなかの　ゆうしゃだ。"), 300);
-			ClearWave();
+			var minion = Standing.Single(e => !e.IsBoss);
+			PaintUntilDown(Standing.Single(e => e.IsBoss));
+			Release();
+			Game.Until(() => !LockOnManager.Instance.IsAction);
 			Assert.Equal(9, SecurePrefs.GetInt("CrushLevel"));
+			Point(minion);
+			Game.Until(() => LockOnManager.Instance.IsZoom);
+			Game.Frames(10);
+			Assert.Equal(minion.CenterPosition.x, Camera.main.transform.position.x, 1);
+			ClearWave();
 		}
 
 		[Fact]

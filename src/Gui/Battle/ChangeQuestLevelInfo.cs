@@ -49,6 +49,7 @@ namespace Metal.Gui.Battle
                 // banner are removed.
                 Destroy(subQuestLevelObject);
                 Destroy(gameObject);
+                enabled = false;
             }
         }
 

@@ -17,6 +17,7 @@ namespace Metal.Gui.Battle
             if (QuestManager.Instance == null)
             {
                 Destroy(gameObject);
+                enabled = false;
             }
         }
 

@@ -15,7 +15,7 @@ namespace Metal.Gui.Home {
 
 
         private void Start(){
-            // Sets the maximum to the current arrival floor, even when that is lower.
+            // Offers the current arrival floor as the maximum; the setter keeps a higher record.
             Metal.Player.Player.Instance.MaximumArrivalFloor = Metal.Player.Player.Instance.ArrivalFloor;
             this.questFloor.text = Metal.Player.Player.Instance.MaximumArrivalFloor.ToString();
         }

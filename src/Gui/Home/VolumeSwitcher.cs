@@ -19,6 +19,7 @@ namespace Metal.Gui.Home
         {
             // Starts from the AudioManager's persisted mute state.
             isSound = !AudioManager.Instance.Mute;
+            soundButton.sprite = soundIcon[isSound ? 0 : 1];
             AudioManager.Instance.PlayMusic( "bgm_home_01", 30 );
         }
 

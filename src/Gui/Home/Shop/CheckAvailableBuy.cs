@@ -86,8 +86,8 @@ namespace Metal.Gui.Home.Shop {
 
         public bool CanBuyItems() {
 
-            // A strict comparison, so gold exactly equal to the cheapest cost reports false.
-            if (this.PlayerMoney > MinimumCost()) {
+            // Gold equal to the cheapest cost is enough, as the items' Upgrade allows.
+            if (this.PlayerMoney >= MinimumCost()) {
                 return true;
             }
 
