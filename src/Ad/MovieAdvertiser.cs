@@ -61,6 +61,7 @@ namespace Metal.Ad
 		private void OnDestroy()
 		{
 			TJPlacement.OnVideoComplete -= OnVideoFinished;
+			TJPlacement.OnContentDismiss -= OnContentDismissed;
 		}
 
 		//ムービー広告初期化
@@ -68,6 +69,7 @@ namespace Metal.Ad
 		{
 			// This is a static event, so OnDestroy must unsubscribe to drop this handler.
 			TJPlacement.OnVideoComplete += OnVideoFinished;
+			TJPlacement.OnContentDismiss += OnContentDismissed;
 
 			if (placement == null)
 			{
@@ -89,7 +91,8 @@ namespace Metal.Ad
 
 				IsViewAd = true;
 
-				// Pauses the game during the video. OnVideoFinished restores timeScale and sound.
+				// Pauses the game during the video. OnContentDismissed restores timeScale and sound,
+				// also when the video is closed early or fails.
 				UnityEngine.Time.timeScale = 0f;
 			}
 			else { return; }
@@ -106,6 +109,14 @@ namespace Metal.Ad
 			moneyViewer.AddMoney(Advertiser.Reward);
 
 			AudioManager.Instance.PlaySound("se_coin_get_01");
+		}
+
+		//ムービー広告を閉じた時
+		private void OnContentDismissed(TJPlacement placement)
+		{
+			UnityEngine.Time.timeScale = 1f;
+
+			AudioManager.Instance.Mute = false;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-ins for the Tapjoy and AMoAd ad services: a Tapjoy placement has content once requested
-// and its video completes on the frame after it is shown; AMoAd keeps each banner's and
-// interstitial's state.
+// and its video completes, then closes, on the frame after it is shown; AMoAd keeps each
+// banner's and interstitial's state.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,6 +26,10 @@ namespace TapjoyUnity
 		public delegate void OnVideoCompleteHandler(TJPlacement placement);
 
 		public static event OnVideoCompleteHandler OnVideoComplete = delegate { };
+
+		public delegate void OnContentDismissHandler(TJPlacement placement);
+
+		public static event OnContentDismissHandler OnContentDismiss = delegate { };
 
 		private bool requested;
 
@@ -59,6 +63,7 @@ namespace TapjoyUnity
 		{
 			yield return null;
 			OnVideoComplete(this);
+			OnContentDismiss(this);
 		}
 
 		private class Video : MonoBehaviour

@@ -98,7 +98,7 @@ namespace Metal.Network.Server
 			postData.masterFilename = fileName;
 			hashData = JsonParser.Serialize<PostCheckMasterFile>(postData);
 			postJsonData = UrlEncode(hashData);
-			masterFileInfo.Add(fileName, new MasterFileInfo());
+			masterFileInfo[fileName] = new MasterFileInfo();
 		}
 
 		/// <summary>

@@ -113,7 +113,7 @@ namespace Metal.Network.Server
 			postData.hash = checkFile.masterFileInfo[fileName].hash;
 			hashData = JsonParser.Serialize<RequestDownloadFile>(postData);
 			postJsonData = UrlEncode(hashData);
-			hasMasterFile.Add(fileName, new HasMasterFile());
+			hasMasterFile[fileName] = new HasMasterFile();
 		}
 
 		/// <summary>

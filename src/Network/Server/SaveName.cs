@@ -118,9 +118,8 @@ namespace Metal.Network.Server
             // 共通処理によるエラー
             if (savename.result == (long)Result.NG)
             {
-                // HasNgWord is never cleared on this branch, so after one rejected name it stays
-                // set through later errors with other causes until a call succeeds.
                 HasErrorCode = true;
+                HasNgWord = false;
                 // NGワード
                 if (savename.cause == (long)Cause.NgWord)
                 {

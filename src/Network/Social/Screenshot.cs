@@ -52,7 +52,7 @@ namespace Metal.Network.Social
                 Directory.CreateDirectory(Application.persistentDataPath + "/" + folderName);
 
                 // ファイル名
-                imageName = "screenshot" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpeg";
+                imageName = "screenshot" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".png";
 
                 // ファイルパス
                 FilePath = Application.persistentDataPath + "/" + folderName + "/" + imageName;

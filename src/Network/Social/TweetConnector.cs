@@ -55,7 +55,7 @@ namespace Metal.Network.Social
             using (var uriClass = new AndroidJavaClass("android.net.Uri"))
             {
                 intent.Call<AndroidJavaObject>("setAction", "android.intent.action.SEND");
-                intent.Call<AndroidJavaObject>("setType", "image/jpeg");
+                intent.Call<AndroidJavaObject>("setType", "image/png");
                 // setPackage restricts the intent to that app, so the chooser will not list any
                 // other app.
                 intent.Call<AndroidJavaObject>("setPackage", packageName);
