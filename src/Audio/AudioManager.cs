@@ -99,6 +99,7 @@ namespace Metal.Audio
 			if (!Exist(current)) { return; }
 
 			StartCoroutine(FadeOut(current, fadeOut));
+			current = null;
 		}
 
 		private IEnumerator FadeOut(string name, float frame)
@@ -116,6 +117,8 @@ namespace Metal.Audio
 				dictionary[name].volume -= delta;
 				frame--;
 				yield return null;
+				// PlayMusic of this track since the fade began keeps it playing.
+				if (current == name) { yield break; }
 			}
 			dictionary[name].volume = 0;
 			dictionary[name].Stop();

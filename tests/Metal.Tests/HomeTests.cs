@@ -104,6 +104,10 @@ namespace Metal.Tests
 			Game.Tap("Sound");
 			Game.Frames(60);
 			Assert.True(AudioManager.Instance.Playing("bgm_home_01"));
+			Game.Tap("Sound");
+			Game.Tap("Sound");
+			Game.Frames(60);
+			Assert.True(AudioManager.Instance.Playing("bgm_home_01"));
 			Game.Tap("Option");
 			Game.Tap("OptionSpeaker");
 			Assert.Equal(0f, AudioListener.volume);
