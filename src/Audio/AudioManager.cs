@@ -79,10 +79,7 @@ namespace Metal.Audio
 				return;
 			}
 
-			if (current != name)
-			{
-				StopMusic(fade);
-			}
+			StopMusic(fade);
 
 			current = name;
 
