@@ -146,7 +146,7 @@ namespace Metal.Network.Server
 
 			var hashCode = JsonParser.Deserialize<FetchHashCode>(JsonCrypt.Decode(result.text));
 
-			if(hashCode.result == 9)
+			if(hashCode.result == (long)Result.NG)
 			{
 				HasErrorCode = true;
 				masterFileInfo[fileName].isCheck = false;

@@ -158,7 +158,7 @@ namespace Metal.Network.Server
 			}
 
 			var masterFile = JsonParser.Deserialize<DownloadFile>(JsonCrypt.Decode(result.text));
-			if(masterFile.result == 9)
+			if(masterFile.result == (long)Result.NG)
 			{
 				HasErrorCode = true;
 				yield break;

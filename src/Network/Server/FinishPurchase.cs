@@ -179,7 +179,7 @@ namespace Metal.Network.Server
 			
 			var receiptResult = JsonParser.Deserialize<FetchReceiptResult>(JsonCrypt.Decode(result.text));
 			
-			if(receiptResult.result == 9)
+			if(receiptResult.result == (long)Result.NG)
 			{
 				HasErrorCode = true;
 			}

@@ -182,7 +182,7 @@ namespace Metal.Network.Server
 		/// <summary>
 		/// 料金請求を行わないおかしな要求を行った際、エラーしたパラメータの情報を取得.
 		/// </summary>
-		/// <param name="parameter">パラメータ.</param>
+		/// <param name="cause">エラーの理由.</param>
 		public string CauseCaseMessage(object cause)
 		{
 			var causeLong = (long)cause;
@@ -193,19 +193,19 @@ namespace Metal.Network.Server
 				switch(causeLong - 99001)
 				{
 				// パラメータがない.
-				case 0:	return (long)cause + " : パラメータが見つかりません";
+				case 0:	return causeLong + " : パラメータが見つかりません";
 
 				// パラメータが、おかしい.
-				case 1: return (long)cause + " : パラメータがおかしいです";
+				case 1: return causeLong + " : パラメータがおかしいです";
 
 				// ヘッダが見つからない.
-				case 2: return (long)cause + " : MT_PLAYERヘッダがありません";
+				case 2: return causeLong + " : MT_PLAYERヘッダがありません";
 
 				// ハッシュ値がない.
-				case 3: return (long)cause + " : MT_CODEヘッダがありません";
+				case 3: return causeLong + " : MT_CODEヘッダがありません";
 
 				// ハッシュ値がおかしい.
-				case 4: return (long)cause + " : ハッシュ値がおかしいです";
+				case 4: return causeLong + " : ハッシュ値がおかしいです";
 
 				default:break;
 				}
@@ -217,15 +217,15 @@ namespace Metal.Network.Server
 				switch(causeLong - 1000001)
 				{
 				// プレイヤーIDを作るの失敗.
-				case 0: return (long)cause + " : プレイヤーIDの作成に失敗しました";
+				case 0: return causeLong + " : プレイヤーIDの作成に失敗しました";
 				
 				// ユーザーデータの作成に失敗.
-				case 1: return (long)cause + " : ユーザーデータの作成に失敗しました";
+				case 1: return causeLong + " : ユーザーデータの作成に失敗しました";
 					
 				// ユーザーデータの取得に失敗.
-				case 2: return (long)cause + " : ユーザーデータの取得に失敗しました";
+				case 2: return causeLong + " : ユーザーデータの取得に失敗しました";
 
-				case 3: return (long)cause + " : プレイヤー名にNGWORDが含まれています";
+				case 3: return causeLong + " : プレイヤー名にNGWORDが含まれています";
 				default:break;
 				}
 			}
@@ -234,27 +234,27 @@ namespace Metal.Network.Server
 			if(causeLong == 1000101)
 			{
 				// 指定されたマスターファイルが存在しない.
-				return (long)cause + " : 指定されたマスターファイルが見つかりません";
+				return causeLong + " : 指定されたマスターファイルが見つかりません";
 			}
 			else if(causeLong == 1000102)
 			{
 				// マスターファイルの読み込みに失敗.
-				return (long)cause + " : マスターファイルの読み込みに失敗しました";
+				return causeLong + " : マスターファイルの読み込みに失敗しました";
 			}
 
 			// ランキング情報取得失敗.
 			if(causeLong == 1000201)
 			{
 				// ランキングの情報がない
-				return (long)cause + " : ランキングの情報がないです";
+				return causeLong + " : ランキングの情報がないです";
 			}
 			else if(causeLong == 1000202)
 			{
 				// ランキング情報の取得に失敗
-				return (long)cause + " : ランキング情報の取得に失敗しました";
+				return causeLong + " : ランキング情報の取得に失敗しました";
 			}
 
-			return (long)cause + " : 正常です";
+			return causeLong + " : 正常です";
 		}
 
 		/// <summary>

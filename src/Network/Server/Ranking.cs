@@ -242,11 +242,9 @@ namespace Metal.Network.Server
 				IsResponceError = false;
 			}
 
-			var fetchRankingData = new FetchRankingData();
-			fetchRankingData.ranking = new List<RankingJson>();			
-			fetchRankingData = JsonParser.Deserialize<FetchRankingData>(JsonCrypt.Decode(result.text));
+			var fetchRankingData = JsonParser.Deserialize<FetchRankingData>(JsonCrypt.Decode(result.text));
 
-			if(fetchRankingData.result == 9)
+			if(fetchRankingData.result == (long)Result.NG)
 			{
 				HasErrorCode = true;
 				

@@ -60,10 +60,10 @@ namespace Metal.Network.Server
         /// </summary>
         private void SetPostData(string name)
         {
-            var temp = new PostUserName();
-            temp.pid = PlayerId;
-            temp.name = name;
-            hashData = JsonParser.Serialize<PostUserName>(temp);
+            var postData = new PostUserName();
+            postData.pid = PlayerId;
+            postData.name = name;
+            hashData = JsonParser.Serialize<PostUserName>(postData);
             postJsonData = UrlEncode(hashData);
         }
 

@@ -50,10 +50,10 @@ namespace Metal.Network.Server
         /// </summary>
         private void SetPostData(string id)
         {
-            var temp = new PostProductId();
-            temp.pid = PlayerId;
-            temp.productId = id;
-            hashData = JsonParser.Serialize<PostProductId>(temp);
+            var postData = new PostProductId();
+            postData.pid = PlayerId;
+            postData.productId = id;
+            hashData = JsonParser.Serialize<PostProductId>(postData);
             postJsonData = UrlEncode(hashData);
             ProductId = id;
         }
@@ -104,18 +104,16 @@ namespace Metal.Network.Server
             }
             IsResponceError = false;
 
-            var temp = JsonParser.Deserialize<FetchPaymentId>(JsonCrypt.Decode(result.text));
+            var fetchPaymentId = JsonParser.Deserialize<FetchPaymentId>(JsonCrypt.Decode(result.text));
 
-            // Compared through int here while the other requests use long; both give the same
-            // value for a small enum.
-            if (temp.result == (int)Result.NG)
+            if (fetchPaymentId.result == (long)Result.NG)
             {
                 HasErrorCode = true;
             }
             else
             {
                 HasErrorCode = false;
-                PaymentId = temp.paymentId;
+                PaymentId = fetchPaymentId.paymentId;
             }
         }
     }

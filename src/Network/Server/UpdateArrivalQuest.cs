@@ -51,10 +51,10 @@ namespace Metal.Network.Server
         /// </summary>
         private void SetPostData()
         {
-            var temp = new PostUpdateQuestNumber();
-            temp.pid = PlayerId;
-            temp.stg = SingletonBehaviour<Metal.Player.Player>.Instance.ArrivalFloor;
-            hashData = JsonParser.Serialize<PostUpdateQuestNumber>(temp);
+            var postData = new PostUpdateQuestNumber();
+            postData.pid = PlayerId;
+            postData.stg = SingletonBehaviour<Metal.Player.Player>.Instance.ArrivalFloor;
+            hashData = JsonParser.Serialize<PostUpdateQuestNumber>(postData);
             postJsonData = UrlEncode(hashData);
         }
 
@@ -103,8 +103,8 @@ namespace Metal.Network.Server
             }
             IsResponceError = false;
 
-            var temp = JsonParser.Deserialize<FetchUpdateResult>(JsonCrypt.Decode(result.text));
-            if (temp.result == (long)Metal.Network.Server.Result.NG)
+            var updateResult = JsonParser.Deserialize<FetchUpdateResult>(JsonCrypt.Decode(result.text));
+            if (updateResult.result == (long)Result.NG)
             {
                 HasErrorCode = true;
             }
@@ -115,7 +115,7 @@ namespace Metal.Network.Server
 
             // Set even when HasErrorCode is true, so rank can hold the server's value from a
             // failed response. On timeout or transport error it keeps the previous value.
-            rank = temp.myRank.ToString();
+            rank = updateResult.myRank.ToString();
         }
     }
 }
