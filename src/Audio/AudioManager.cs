@@ -29,7 +29,7 @@ namespace Metal.Audio
 			for (int i = 0; i < audioSources.Length; i++)
 			{
 				//プレハブの複製
-				GameObject gameObject = (GameObject)Instantiate(audioSources[i]);
+				GameObject gameObject = Instantiate(audioSources[i]);
 				//ヒエラルキーで自身の子にする
 				gameObject.transform.SetParent(this.transform);
 				//複製元の名前で保存して管理出来るようにしておく

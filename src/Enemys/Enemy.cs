@@ -113,7 +113,7 @@ namespace Metal.Enemys
 			get {
 				// Life drops as metal pixels spread: with 30 of 120 pixels metal and Health 200,
 				// Life is ceil(0.75 * 200) = 150.
-				float decrease = 1f - ((float)PixelManager.MetalCount / (float)PixelManager.Count);
+				float decrease = 1f - ((float)PixelManager.MetalCount / PixelManager.Count);
 				int value = Mathf.CeilToInt(decrease * Health);
 				return value;
 			}
@@ -304,7 +304,7 @@ namespace Metal.Enemys
 			else {
 				counterText.gameObject.SetActive(true);
 			}
-			counterText.transform.localPosition = (new Vector3(0, (float)PixelManager.Height)) + this.counterOffsetPosition;
+			counterText.transform.localPosition = (new Vector3(0, PixelManager.Height)) + this.counterOffsetPosition;
 			counterText.text = string.Empty;
 
 			// Resetting this lets the countdown emphasis play again for the first seconds after

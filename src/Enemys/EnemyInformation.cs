@@ -242,7 +242,7 @@ namespace Metal.Enemys
         private void LifeUpdate()
         {
             // 現在のライフを算出する
-            lifeBar.fillAmount = (float)enemy.PixelManager.MetalCount / (float)enemy.PixelManager.Count;
+            lifeBar.fillAmount = (float)enemy.PixelManager.MetalCount / enemy.PixelManager.Count;
 
             // ライフのカラーを更新する
             if (lifeBar.fillAmount >= 0.85f)

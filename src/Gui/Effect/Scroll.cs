@@ -31,7 +31,7 @@ namespace Metal.Gui.Effect
 
             // Moves from the start position to (0,0,0) over frame frames; Lerp clamps at 1, so it
             // stays there afterwards. Counted in frames, so duration follows frame rate.
-            rectTransform.localPosition = Vector3.Lerp(origin, new Vector3(0, 0, 0), (float)course / (float)frame);
+            rectTransform.localPosition = Vector3.Lerp(origin, new Vector3(0, 0, 0), (float)course / frame);
 
             course++;
         }
