@@ -486,7 +486,7 @@ namespace Metal.Enemys
 			ZoomDistance = int.Parse(Table[i, 12]);
 			counterOffsetPosition = new Vector3(float.Parse(Table[i, 13]), float.Parse(Table[i, 14]));
 			IsFly = BoolParser.Parse(Table[i, 15]);
-			IsBoss = BoolParser.Parse(Table[i, 16]);
+			IsBoss = BoolParser.Parse(Table[i, (int)TableItem.IsBoss]);
 
 			if (isHero) {
 				return;

@@ -224,7 +224,7 @@ namespace Metal.Quest
         {
             if (TimeManager.Instance.Timer.IsStop)
             {
-                TimeManager.Instance.Timer.Charge(40.0f);
+                TimeManager.Instance.Timer.Charge(TimeManager.LIMIT);
             }
         }
     }

@@ -33,15 +33,15 @@ namespace Metal.Event.Tutorial
             panels[0].sizeDelta = new Vector2(rect.x, rect.yMax);
 
             panels[1].anchoredPosition = new Vector2(rect.x, 0.0f);
-            panels[1].sizeDelta = new Vector2(750.0f - rect.x, rect.y);
+            panels[1].sizeDelta = new Vector2(Const.BASE_SCREEN_SIZE_WIDTH - rect.x, rect.y);
 
             panels[2].anchoredPosition = new Vector2(0.0f, rect.yMax);
-            panels[2].sizeDelta = new Vector2(rect.xMax, 1334.0f - rect.yMax);
+            panels[2].sizeDelta = new Vector2(rect.xMax, Const.BASE_SCREEN_SIZE_HEIGHT - rect.yMax);
 
             panels[3].anchoredPosition = new Vector2(rect.xMax, rect.y);
             // Panel 3 covers right of and above the hole's bottom, e.g. 290x471 for that same
             // rect.
-            panels[3].sizeDelta = new Vector2(750.0f - rect.xMax, 1334.0f - rect.y);
+            panels[3].sizeDelta = new Vector2(Const.BASE_SCREEN_SIZE_WIDTH - rect.xMax, Const.BASE_SCREEN_SIZE_HEIGHT - rect.y);
         }
 
         private void Awake()
@@ -56,8 +56,8 @@ namespace Metal.Event.Tutorial
             Vector2 position = Input.mousePosition;
             // Scales screen pixels into the same 750x1334 space the rect uses; edges are
             // exclusive.
-            position.x *= 750.0f / Screen.width;
-            position.y *= 1334.0f / Screen.height;
+            position.x *= Const.BASE_SCREEN_SIZE_WIDTH / Screen.width;
+            position.y *= Const.BASE_SCREEN_SIZE_HEIGHT / Screen.height;
 
             if (rect.xMin >= position.x || position.x >= rect.xMax)
             {
