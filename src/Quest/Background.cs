@@ -286,9 +286,9 @@ namespace Metal.Quest
 
             for (int i = 0; i < materials.Length; i++)
             {
-                GameObject c = Instantiate(backgroundPrefab);
+                GameObject backgroundObject = Instantiate(backgroundPrefab);
 
-                MeshRenderer meshRenderer = c.GetComponent<MeshRenderer>();
+                MeshRenderer meshRenderer = backgroundObject.GetComponent<MeshRenderer>();
                 meshRenderer.transform.SetParent(this.transform);
                 meshRenderer.transform.localPosition = new Vector3();
 

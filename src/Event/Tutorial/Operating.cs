@@ -26,7 +26,7 @@ namespace Metal.Event.Tutorial
 
         [SerializeField] private Button quitButton;
 
-        private int i;
+        private int page;
 
         private bool quit;
 
@@ -62,36 +62,36 @@ namespace Metal.Event.Tutorial
         {
             // Prev hides on the first page, Next hides on the last, and Start appears only on the
             // last page.
-            prevButton.gameObject.SetActive(i > ConstInt.ZERO);
-            nextButton.gameObject.SetActive(i < frames.Length - ConstInt.ONE);
-            startButton.gameObject.SetActive(i == frames.Length - ConstInt.ONE);
+            prevButton.gameObject.SetActive(page > ConstInt.ZERO);
+            nextButton.gameObject.SetActive(page < frames.Length - ConstInt.ONE);
+            startButton.gameObject.SetActive(page == frames.Length - ConstInt.ONE);
         }
 
         private void Prev()
         {
-            if (i == ConstInt.ZERO)
+            if (page == ConstInt.ZERO)
             {
                 return;
             }
 
             SingletonBehaviour<AudioManager>.Instance.PlaySound("se_ui_button_def_01");
-            frames[i].SetActive(false);
-            i--;
-            frames[i].SetActive(true);
+            frames[page].SetActive(false);
+            page--;
+            frames[page].SetActive(true);
             SetButton();
         }
 
         private void Next()
         {
-            if (i == frames.Length - 1)
+            if (page == frames.Length - 1)
             {
                 return;
             }
 
             SingletonBehaviour<AudioManager>.Instance.PlaySound("se_ui_button_def_01");
-            frames[i].SetActive(false);
-            i++;
-            frames[i].SetActive(true);
+            frames[page].SetActive(false);
+            page++;
+            frames[page].SetActive(true);
             SetButton();
         }
 
@@ -146,7 +146,7 @@ namespace Metal.Event.Tutorial
             startButton.onClick.AddListener(Quit);
             quitButton.onClick.AddListener(Quit);
 
-            frames[i].SetActive(true);
+            frames[page].SetActive(true);
             SetButton();
 
             // Blocks until Start or Quit is pressed.
