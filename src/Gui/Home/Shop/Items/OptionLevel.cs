@@ -65,7 +65,7 @@ namespace Metal.Gui.Home.Shop.Items {
         /// A money purchase adds 10 levels and 240 to the monthly total, with no cap.
         /// </summary>
         public override void ItemCharging() {
-            this.Level += 10;
+            this.Level += Const.CHARGE_OPTION_LEVEL_UP;
             PurchaseLimiter.TotalPaymentOfMonth += 240;
         }
 

@@ -65,7 +65,7 @@ namespace Metal.Gui.Home.Shop.Items {
         /// A money purchase adds 10 levels and 120 to the monthly total.
         /// </summary>
         public override void ItemCharging() {
-            this.Level += 10;
+            this.Level += Const.CHARGE_POWER_LEVEL_UP;
             PurchaseLimiter.TotalPaymentOfMonth += 120;
         }
 

@@ -36,7 +36,7 @@ namespace Metal.Gui.Home.Shop.Items
         /// The cost depends on the current stored level, so it is read again after every level
         /// change.
         /// </summary>
-        private int Cost { get { return LoadCost(1, Level); } }
+        private int Cost { get { return LoadCost((int)CostType.Rapid, Level); } }
 
         /// <summary>
         /// Upgrade paid with in-game gold. Nothing changes when the player cannot afford the cost.

@@ -35,7 +35,7 @@ namespace Metal.Gui.Home.Shop.Items
         /// <summary>
         /// Cost is recomputed from the stored level on every read.
         /// </summary>
-        private int Cost { get { return LoadCost(2, Level); } }
+        private int Cost { get { return LoadCost((int)CostType.Wide, Level); } }
 
         /// <summary>
         /// Upgrade paid with in-game gold. It returns without change when the money is short.
@@ -53,7 +53,7 @@ namespace Metal.Gui.Home.Shop.Items
         /// </summary>
         public override void ItemCharging()
         {
-            Level += 2;
+            Level += Const.CHARGE_SIZE_LEVEL_UP;
             PurchaseLimiter.TotalPaymentOfMonth += 120;
         }
 

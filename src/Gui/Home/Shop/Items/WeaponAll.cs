@@ -42,8 +42,8 @@ namespace Metal.Gui.Home.Shop.Items
         /// </summary>
         public override void ItemCharging()
         {
-            PowerLevel += 10;
-            SizeLevel += 2;
+            PowerLevel += Const.CHARGE_POWER_LEVEL_UP;
+            SizeLevel += Const.CHARGE_SIZE_LEVEL_UP;
             RapidLevel++;
             PurchaseLimiter.TotalPaymentOfMonth += 240;
         }
