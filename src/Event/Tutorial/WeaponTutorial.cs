@@ -15,7 +15,7 @@ namespace Metal.Event.Tutorial
     /// </summary>
     public class WeaponTutorial : Message
     {
-        [SerializeField] private Metal.Gui.Home.Shop.Owner owner;
+        [SerializeField] private Owner owner;
 
         [SerializeField] private ScrollRect scrollRect;
 

@@ -81,7 +81,7 @@ namespace Metal.Gui.Battle
 
             audioMixer.SetFloat("AlertPitch", pitch);
 
-            Metal.Audio.AudioManager.Instance.PlaySound("se_btl_alert");
+            AudioManager.Instance.PlaySound("se_btl_alert");
         }
     }
 }
